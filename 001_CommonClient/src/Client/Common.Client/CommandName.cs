@@ -1,0 +1,32 @@
+namespace Common.Client;
+
+public enum CommandName : byte {
+    TaskManager = 1,
+    AltTab = 2,
+    CtrlAltDel = 3,
+    Win = 4,
+    CtrlWin = 5,
+    BlockInput = 8,
+    UnblockInput = 9,
+    Services = 14,
+    ControlPanel = 15,
+    SystemConf = 16,
+    Registry = 17,
+    Command = 18,
+    PowerShell = 19,
+    Reboot = 20,
+    LockWorkstation = 21,
+    Terminal = 101,
+    Back = 201,
+    Home = 202,
+    Recents = 203,
+    Notifications = 204,
+    LockScreen = 205,
+    PowerDialog = 206,
+    DpadUp = 207,
+    DpadDown = 208,
+    DpadLeft = 209,
+    DpadRight = 210,
+    DpadCenter = 211,
+    QuickSettings = 212
+}

@@ -1,0 +1,8 @@
+namespace Common.Client.Helpers {
+    public enum KeyCodeEnvironment {
+        Mac,
+        Windows,
+        Linux,
+        Android
+    }
+}

@@ -1,0 +1,9 @@
+using Common.Client;
+
+namespace Common.Client.Abstractions
+{
+    public interface IKeyNameProvider
+    {
+        string GetKeyName(WindowsKeys key);
+    }
+}

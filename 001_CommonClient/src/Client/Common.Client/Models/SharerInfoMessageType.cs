@@ -1,0 +1,6 @@
+namespace Common.Client;
+
+public enum SharerInfoMessageType : byte {
+    Request = 1,
+    Answer = 2
+}

@@ -1,0 +1,6 @@
+namespace Common.Client;
+
+public enum UploadAction : byte {
+    Send = 1,
+    Cancel = 2
+}

@@ -1,0 +1,8 @@
+namespace Common.Client;
+
+public enum VideoRecordingState {
+    NotRecording,
+    Paused,
+    GoingToRecord,
+    Recording
+}

@@ -1,0 +1,7 @@
+namespace Common.Client.OS {
+    public enum SystemDialogCriticity {
+        Information,
+        Warning,
+        Error
+    }
+}

@@ -1,0 +1,8 @@
+namespace Common.Models
+{
+    public class ThreadState
+    {
+        public byte[] Buffer;
+        public int Amount;
+    }
+}

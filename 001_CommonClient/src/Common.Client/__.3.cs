@@ -1,0 +1,18 @@
+namespace Common.Client
+{
+	internal sealed class StringHash {
+		internal static uint ComputeFnv1a(string text)
+		{
+			uint hash = default(uint);
+			if (text != null)
+			{
+				hash = 2166136261u;
+				for (int i = 0; i < text.Length; i++)
+				{
+					hash = (text[i] ^ hash) * 16777619u;
+				}
+			}
+			return hash;
+		}
+	}
+}

@@ -1,0 +1,95 @@
+using Common.Streaming;
+
+namespace Common.Client
+{
+	public static class VideoQualityHelper
+	{
+		public static VideoQuality Decrease(VideoQuality quality, int steps = 1)
+		{
+			if (steps < 1)
+			{
+				steps = 1;
+			}
+			switch (quality)
+			{
+				case VideoQuality.VeryLow:
+					return VideoQuality.VeryLow;
+				case VideoQuality.Low:
+					return VideoQuality.VeryLow;
+				case VideoQuality.Medium:
+					if (steps > 1)
+					{
+						return VideoQuality.VeryLow;
+					}
+					return VideoQuality.Low;
+				case VideoQuality.High:
+					if (steps > 2)
+					{
+						return VideoQuality.VeryLow;
+					}
+					if (steps > 1)
+					{
+						return VideoQuality.Low;
+					}
+					return VideoQuality.Medium;
+				case VideoQuality.VeryHigh:
+					if (steps > 2)
+					{
+						return VideoQuality.VeryLow;
+					}
+					if (steps > 1)
+					{
+						return VideoQuality.Medium;
+					}
+					return VideoQuality.High;
+				default:
+					return VideoQuality.Uninitialized;
+			}
+		}
+
+		public static VideoQuality Increase(VideoQuality quality)
+		{
+			switch (quality)
+			{
+				case VideoQuality.VeryLow:
+					return VideoQuality.Low;
+				case VideoQuality.Low:
+					return VideoQuality.Medium;
+				case VideoQuality.Medium:
+					return VideoQuality.High;
+				case VideoQuality.High:
+					return VideoQuality.VeryHigh;
+				default:
+					return quality;
+			}
+		}
+
+		public static int GetRandomValue(VideoQuality quality)
+		{
+			System.Random rastgele = new System.Random();
+			int num;
+			switch (quality)
+			{
+				case VideoQuality.VeryLow:
+					num = rastgele.Next(1, 2);
+					break;
+				case VideoQuality.Low:
+					num = rastgele.Next(1, 10);
+					break;
+				case VideoQuality.Medium:
+					num = rastgele.Next(1, 30);
+					break;
+				case VideoQuality.High:
+					num = rastgele.Next(1, 45);
+					break;
+				case VideoQuality.VeryHigh:
+					num = rastgele.Next(1, 70);
+					break;
+				default:
+					num = 0;
+					break;
+			}
+			return num;
+		}
+	}
+}

@@ -1,0 +1,47 @@
+using System;
+using System.Collections.Concurrent;
+using 녳;
+using bl = a.bl;
+
+namespace 놆
+{
+    public class ChatHistory
+    {
+        private Action<string> logAction = null;
+        public ConcurrentDictionary<Guid, ChatEntry> Entries = new ConcurrentDictionary<Guid, ChatEntry>();
+        public Guid HistoryId = Guid.NewGuid();
+        public ChatHistory(Action<string> action)
+        {
+            logAction = action;
+        }
+        public bool Add(놪 chatMsg, bool bold)
+        {
+            var chatBox = new ChatEntry
+            {
+                ChatMessage = chatMsg,
+                IsBold = bold,
+            };
+
+            return Entries.TryAdd(chatMsg.Id, chatBox);
+        }
+        /// <summary>
+        /// Try to Add the text value to a dictionarie, where the the key: is EnglishLanguageName, Value is a translated Text
+        /// This method is thread safe
+        /// </summary>
+        public bool AddTranslation(뇀 source)
+        {
+            if (!Entries.ContainsKey(source.Id))
+            {
+                logAction?.Invoke(string.Format(bl.녳놰(), source.Text, source.Id));
+                return false;
+            }
+            return Entries[source.Id].TranslatedText.TryAdd(source.EnglishLanguageName, source.Text);
+        }
+
+        public void Clear()
+        {
+            Entries.Clear();
+            HistoryId = Guid.NewGuid();
+        }
+    }
+}

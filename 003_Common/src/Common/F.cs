@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace Common
+{
+    public class ConfigLoader
+    {
+        private static readonly string ConfigPath = Path.Combine(a.h.뇥뇂(), a.h.뇥놮());
+        private static readonly object SyncRoot = new object();
+        private static 뇌 current;
+
+        public static 뇌 Current
+        {
+            get
+            {
+                if (current != null)
+                    return current;
+                lock (SyncRoot)
+                    if (current == null)
+                        current = Load();
+                return current;
+            }
+        }
+
+        private static 뇌 Load()
+        {
+            뇌 config = new 뇌();
+            try
+            {
+                Console.WriteLine(a.h.뇥놁() + ConfigPath);
+                config = JsonConvert.DeserializeObject<뇌>(File.ReadAllText(ConfigPath));
+                if (config == null)
+                    throw new ApplicationException(a.h.뇥뇃());
+                if (config.cr < DateTime.UtcNow)
+                    throw new ApplicationException(a.h.뇥놂());
+                config.놆();
+            }
+            catch (Exception ex)
+            {
+                Console.WriteLine(a.h.뇥놲(), (object) ConfigPath);
+                Console.WriteLine(ex.Message);
+            }
+            return config;
+        }
+    }
+    public static class KeyValidity
+    {
+        public static bool HasUnlimitedPrefix(string key) => key != null && (key.StartsWith(a.h.뇥놹()) || key.StartsWith(a.h.뇥녲()));
+
+        public static bool IsUnlimited(string key, DateTime expiry)
+        {
+            if (HasUnlimitedPrefix(key))
+                return expiry == DateTime.MinValue;
+            return false;
+        }
+
+        public static 녿 GetStatus(string key, DateTime expiry)
+        {
+            if (IsUnlimited(key, expiry))
+                return new 녿 {
+                    놆 = true
+                };
+            if (expiry > DateTime.UtcNow)
+                return new 녿 {
+                    녳 = true,
+                    dh = (int) (expiry.Date - DateTime.UtcNow.Date).TotalDays
+                };
+            return new 녿 {
+                뇚 = true
+            };
+        }
+    }
+}

@@ -1,0 +1,12 @@
+using System;
+
+namespace 놆
+{
+    public class RegistrationRequest
+    {
+        public string UserName { get; set; } = String.Empty;
+        public string Password { get; set; } = String.Empty;
+        public string DisplayName { get; set; } = String.Empty;
+        public string SubscriptionKey { get; set; } = String.Empty;
+    }
+}

@@ -1,0 +1,16 @@
+using Newtonsoft.Json;
+using System;
+
+namespace 놆
+{
+    public class ParticipantConnection
+    {
+        [JsonIgnore]
+        public int SessionId { get; set; }
+        public int UserId { get; set; }
+        public string Username { get; set; }
+        public double Duration { get; set; }
+        public DateTime ConnectedAt { get; set; }
+        public DateTime DisconnectedAt { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace 놆
+{
+    public class FolderIdComparer : IEqualityComparer<Folder>
+    {
+        public bool Equals(Folder x, Folder y) => x.Id == y.Id;
+        public int GetHashCode(Folder obj) => obj.Id.GetHashCode();
+    }
+}

@@ -1,0 +1,9 @@
+namespace 놆
+{
+    public class WakeOnLanSettings
+    {
+        public bool IsEnabled { get; set; } = true;
+        public string IpAddress { get; set; }
+        public string MacAddresses { get; set; }
+    }
+}

@@ -1,0 +1,10 @@
+using System.Collections.Generic;
+
+namespace 놆
+{
+    public class UserComputerList
+    {
+        public IEnumerable<UserComputer> UserComputers { get; set; }
+        public IEnumerable<놲> UserComputerFolders { get; set; }
+    }
+}

@@ -1,0 +1,8 @@
+namespace 놆
+{
+    public class FreshdeskCredentials
+    {
+        public string DomainName { get; set; }
+        public string ApiKey { get; set; }
+    }
+}

@@ -1,0 +1,11 @@
+using System;
+
+namespace 놆
+{
+    public class CustomizationData
+    {
+        public 놠 CustomizationInfo { get; set; }
+        public string LogoContent { get; set; } = String.Empty;
+        public string LogoExtension { get; set; } = String.Empty;
+    }
+}
