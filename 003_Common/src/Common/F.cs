@@ -8,9 +8,9 @@ namespace Common
     {
         private static readonly string ConfigPath = Path.Combine(a.h.뇥뇂(), a.h.뇥놮());
         private static readonly object SyncRoot = new object();
-        private static 뇌 current;
+        private static ProductConfiguration current;
 
-        public static 뇌 Current
+        public static ProductConfiguration Current
         {
             get
             {
@@ -23,23 +23,24 @@ namespace Common
             }
         }
 
-        private static 뇌 Load()
+        private static ProductConfiguration Load()
         {
-            뇌 config = new 뇌();
+            ProductConfiguration config = new ProductConfiguration();
             try
             {
                 Console.WriteLine(a.h.뇥놁() + ConfigPath);
-                config = JsonConvert.DeserializeObject<뇌>(File.ReadAllText(ConfigPath));
+                config = JsonConvert.DeserializeObject<ProductConfiguration>(File.ReadAllText(ConfigPath));
                 if (config == null)
                     throw new ApplicationException(a.h.뇥뇃());
-                if (config.cr < DateTime.UtcNow)
+                if (config.Expiry < DateTime.UtcNow)
                     throw new ApplicationException(a.h.뇥놂());
-                config.놆();
+                config.MarkLoaded();
             }
             catch (Exception ex)
             {
                 Console.WriteLine(a.h.뇥놲(), (object) ConfigPath);
                 Console.WriteLine(ex.Message);
+                config = new ProductConfiguration();
             }
             return config;
         }
@@ -55,19 +56,19 @@ namespace Common
             return false;
         }
 
-        public static 녿 GetStatus(string key, DateTime expiry)
+        public static KeyStatus GetStatus(string key, DateTime expiry)
         {
             if (IsUnlimited(key, expiry))
-                return new 녿 {
-                    놆 = true
+                return new KeyStatus {
+                    IsUnlimited = true
                 };
             if (expiry > DateTime.UtcNow)
-                return new 녿 {
-                    녳 = true,
-                    dh = (int) (expiry.Date - DateTime.UtcNow.Date).TotalDays
+                return new KeyStatus {
+                    IsValid = true,
+                    DaysLeft = (int) (expiry.Date - DateTime.UtcNow.Date).TotalDays
                 };
-            return new 녿 {
-                뇚 = true
+            return new KeyStatus {
+                IsExpired = true
             };
         }
     }

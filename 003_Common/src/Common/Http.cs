@@ -1,12 +1,13 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
+using 놆;
 
 namespace Common
 {
     public static class HttpClientExtension
     {
-        public static async Task<뇭<HttpResponseMessage, Exception>> TryPostAsync(
+        public static async Task<Result<HttpResponseMessage, Exception>> TryPostAsync(
             this HttpClient client,
             string url,
             HttpContent content)
@@ -21,7 +22,7 @@ namespace Common
             }
         }
 
-        public static async Task<뇭<HttpResponseMessage, Exception>> TryGetAsync(this HttpClient client, string url)
+        public static async Task<Result<HttpResponseMessage, Exception>> TryGetAsync(this HttpClient client, string url)
         {
             try
             {
@@ -33,7 +34,7 @@ namespace Common
             }
         }
 
-        public static async Task<뇭<HttpResponseMessage, Exception>> TrySendAsync(
+        public static async Task<Result<HttpResponseMessage, Exception>> TrySendAsync(
             this HttpClient client,
             HttpRequestMessage request)
         {

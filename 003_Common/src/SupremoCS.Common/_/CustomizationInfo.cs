@@ -1,0 +1,9 @@
+namespace 놆
+{
+    /// <summary>
+    /// The customization info of a client, carried serialized by CustomizationInfoMessage.
+    /// </summary>
+    public class CustomizationInfo
+    {
+    }
+}
