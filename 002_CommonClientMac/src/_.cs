@@ -8,6 +8,7 @@ using CoreGraphics;
 using AppKit;
 using log4net;
 using Common.Client;
+using Common.Client.Abstractions;
 using System.Threading;
 using System.Collections.Concurrent;
 using System.Runtime.InteropServices;
@@ -15,7 +16,9 @@ using Foundation;
 
 namespace Common.Client.Mac
 {
-	public class MacVideoDecoder : IVideoDecoder<NSImage>, IDisposable
+	using File = System.IO.File;
+
+	public class MacVideoDecoder : IScreenDecoder<NSImage>, IDisposable
 	{
 	    private readonly IntPtr decoderHandle;
 	    public MacVideoDecoder()
@@ -43,6 +46,10 @@ namespace Common.Client.Mac
 	    {
 	        throw new NotSupportedException();
 	    }
+
+	    NSImage IScreenDecoder<NSImage>.GetImage(out Int32 width, out Int32 height) => GetFrame(out width, out height);
+
+	    NSImage IScreenDecoder<NSImage>.GetImage(Int32 targetWidth, Int32 targetHeight, out Int32 width, out Int32 height) => GetFrame(targetWidth, targetHeight, out width, out height);
 
 	    public void Dispose()
 	    {
@@ -87,14 +94,14 @@ namespace Common.Client.Mac
 	    }
 	}
 
-	public class MacVideoEncoder : IVideoEncoder<CGImage>, IDisposable
+	public class MacVideoEncoder : IScreenEncoder<CGImage>, IDisposable
 	{
 	    private readonly IntPtr encoderHandle;
-	    private readonly NativeVideoCodec.EncodedFrameCallback callback;
+	    private readonly Vpx.VpxNative.EncodedFrameCallback callback;
 	    private Byte[] buffer;
 
 	    public MacVideoEncoder() { }
-	    public MacVideoEncoder(Int32 width, Int32 height, Int32 frameRate, Int32 bitRate, NativeVideoCodec.EncodedFrameCallback frameCallback)
+	    public MacVideoEncoder(Int32 width, Int32 height, Int32 frameRate, Int32 bitRate, Vpx.VpxNative.EncodedFrameCallback frameCallback)
 	    {
 	        callback = frameCallback;
 	        encoderHandle = NativeVideoCodec.CreateEncoder(width, height, frameRate, bitRate, callback);
@@ -267,10 +274,10 @@ namespace Common.Client.Mac
 	            File.Delete(destination);
 	        }
 
-	        var fileList = string.Join("¬",
-	            files.Select(file => "file " + Path.GetDirectoryName(file) + "/" + Path.GetFileName(file) + "/concat.txt"));
+	        var fileList = string.Join("\n",
+	            files.Select(file => "file file:" + Path.GetDirectoryName(file) + "/" + Path.GetFileName(file) + "/concat.txt"));
 
-	        var arguments = "-i " + QuoteArgument(destination) + " -loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -stream_loop -1 -i -" + fileList;
+	        var arguments = "-loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -i - " + QuoteArgument(destination);
 
 	        try
 	        {
@@ -282,12 +289,15 @@ namespace Common.Client.Mac
 	                    Arguments = arguments,
 	                    UseShellExecute = false,
 	                    RedirectStandardOutput = false,
+	                    RedirectStandardInput = true,
 	                    CreateNoWindow = true,
 	                    WindowStyle = System.Diagnostics.ProcessWindowStyle.Hidden,
 	                }
 	            };
 
 	            process.Start();
+	            process.StandardInput.Write(fileList);
+	            process.StandardInput.Close();
 	            process.WaitForExit();
 	            Serilog.Log.Debug("Process exited with code {0}", process.ExitCode);
 	            return File.Exists(destination);
@@ -318,7 +328,7 @@ namespace Common.Client.Mac
 	            File.Delete(destination);
 	        }
 
-            var arguments = "-i " + QuoteArgument(destination) + " -loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -stream_loop -1 -i " + QuoteArgument(Path.GetDirectoryName(folder) + "/" + Path.GetFileName(folder) + "/concat.txt");
+            var arguments = "-loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -i " + QuoteArgument(Path.GetDirectoryName(folder) + "/" + Path.GetFileName(folder) + "/concat.txt") + " " + QuoteArgument(destination);
 
 	        try
 	        {
@@ -369,7 +379,7 @@ namespace Common.Client.Mac
 	            return false;
 	        }
 
-	        var arguments = "-i " + QuoteArgument(inputFile) + " -loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -stream_loop -1 -i " + QuoteArgument(destinationDirectory + "/concat.txt");
+	        var arguments = "-i " + QuoteArgument(inputFile) + " -loglevel quiet " + QuoteArgument(destinationDirectory + "/" + Path.GetFileName(inputFile));
 
 	        try
 	        {
@@ -441,7 +451,7 @@ namespace Common.Client.Mac
 	        {
 	            recordingState = value;
 
-	            if (recordingState.Equals(VideoRecordingState.Idle))
+	            if (recordingState.Equals(VideoRecordingState.NotRecording))
 	            {
 	                Interlocked.Exchange(ref frameCounter, 0);
 	                Interlocked.Exchange(ref nextFrameToWrite, 0);
@@ -496,8 +506,8 @@ namespace Common.Client.Mac
 
 	                var record = (NSImageRecord)image;
 
-	                if (!VideoRecordingState.RecordingBegins.Equals(RecordingState)
-	                    && !VideoRecordingState.Stopping.Equals(RecordingState))
+	                if (!VideoRecordingState.GoingToRecord.Equals(RecordingState)
+	                    && !VideoRecordingState.Recording.Equals(RecordingState))
 	                {
 	                    continue;
 	                }
@@ -548,7 +558,7 @@ namespace Common.Client.Mac
 
 	                switch (RecordingState)
 	                {
-	                    case VideoRecordingState.RecordingBegins:
+	                    case VideoRecordingState.GoingToRecord:
 	                        if (!CanRecord)
 	                        {
 	                            InitializeEncoder(record.Width, record.Height, record.Timestamp);
@@ -558,7 +568,7 @@ namespace Common.Client.Mac
 	                            BeginEncoding(record);
 	                        }
 	                        break;
-	                    case VideoRecordingState.Stopping:
+	                    case VideoRecordingState.Recording:
 	                        EncodeImage(record);
 	                        break;
 	                    default:
@@ -586,7 +596,7 @@ namespace Common.Client.Mac
 
 	    public void BeginEncoding(RecordedImage<NSImage> image)
 	    {
-	        RecordingState = VideoRecordingState.Stopping;
+	        RecordingState = VideoRecordingState.Recording;
 
 	        recordingStartTime = image.Timestamp;
 	        Interlocked.Exchange(ref nextFrameToWrite, frameCounter);
@@ -597,17 +607,17 @@ namespace Common.Client.Mac
 	    {
 	        switch (state)
 	        {
-	            case VideoRecordingState.RecordingBegins:
-	                RecordingState = VideoRecordingState.RecordingBegins;
+	            case VideoRecordingState.GoingToRecord:
+	                RecordingState = VideoRecordingState.GoingToRecord;
 	                IsRecording = true;
 	                break;
-	            case VideoRecordingState.RecordingPaused:
-	                RecordingState = VideoRecordingState.RecordingPaused;
+	            case VideoRecordingState.Paused:
+	                RecordingState = VideoRecordingState.Paused;
 	                IsRecording = false;
 	                pausedTimestampOffset = lastTimestamp;
 	                break;
-	            case VideoRecordingState.Idle:
-	                RecordingState = VideoRecordingState.Idle;
+	            case VideoRecordingState.NotRecording:
+	                RecordingState = VideoRecordingState.NotRecording;
 	                IsRecording = false;
 	                ReleaseEncoder();
 	                return MoveOutputFile();
@@ -673,7 +683,8 @@ namespace Common.Client.Mac
 	                Thread.Sleep(500);
 	            }
 
-	            writerThread?.Abort();
+	            recordingEvent.Set();
+	            writerThread?.Join();
 	        }
 
 	        encoder?.Dispose();
@@ -712,8 +723,8 @@ namespace Common.Client.Mac
             return Interlocked.Read(ref secondaryCounter);
         }
 
-        private Action<global::VideoStreaming.EncodedFrame> frameEncoded;
-	    public Action<global::VideoStreaming.EncodedFrame> FrameEncoded
+        private Action<global::Common.Client.Messages.ScreenFrame> frameEncoded;
+	    public Action<global::Common.Client.Messages.ScreenFrame> FrameEncoded
 	    {
 	        get
 	        {

@@ -28,7 +28,7 @@ namespace Common.Client
 
 		internal static class SessionCipher
 		{
-			private static readonly string sessionPassword = 놡.놆(64, false, true, true, false, false, false, false, false);
+			private static readonly string sessionPassword = Providers.PasswordGenerator.Generate(64, false, true, true, false, false, false, false, false);
 
 			private static byte[] salt = Encoding.UTF8.GetBytes(a.bl.뇋놅());
 

@@ -18,6 +18,7 @@ using Common;
 using Common.Api.Authentication;
 using Common.Api.Models;
 using Common.Models;
+using 놆;
 
 namespace Common.Client
 {
@@ -78,7 +79,7 @@ namespace Common.Client
 			}
 		}
 
-		public static bool HasAccessToAdministrationConsole => IsLoggedIn && IsAdministrationMode && (CurrentUser != null) && CurrentUser.IsAdmin && (AppSettings.HiddenSections == null || !AppSettings.HiddenSections.ContainsKey(HideableSection.Administration) || AppSettings.HiddenSections[HideableSection.Administration]);
+		public static bool HasAccessToAdministrationConsole => IsLoggedIn && IsAdministrationMode && (CurrentUser != null) && CurrentUser.IsAdmin && (AppSettings.HiddenSections == null || !AppSettings.HiddenSections.ContainsKey(HideableSection.AdministrationTab) || AppSettings.HiddenSections[HideableSection.AdministrationTab]);
 
 		public static bool HasJoinedSubscription => !string.IsNullOrEmpty(CurrentUser?.Subscription?.Key);
 
@@ -113,7 +114,7 @@ namespace Common.Client
 
 		internal static HttpRequestMessage CreateRequest(HttpMethod method, string url, string body = null)
 		{
-			if (!SignatureSystem.SignData(method.Method, url, out string signature, out string expiration, body))
+			if (!RequestSigner.TryCreateSignature(method.Method, url, out string signature, out string expiration, body))
 			{
 				Log.Error(Blackbox.toCamel());
 			}
@@ -125,7 +126,7 @@ namespace Common.Client
 			HttpRequestMessage message = request;
 			if (!string.IsNullOrEmpty(signature))
 			{
-				message.Headers.Add(SignatureGuidHeader, Admin.SignatureGuid.ToString());
+				message.Headers.Add(SignatureGuidHeader, ClientConfig.SignatureGuid.ToString());
 				message.Headers.Add(SignatureHeader, signature);
 				message.Headers.Add(SignatureExpirationHeader, expiration);
 			}
@@ -191,16 +192,16 @@ namespace Common.Client
 
 		public static async Task LoginAsync(string name, int code, int rights)
 		{
-			if (string.IsNullOrEmpty(Admin.MachineId))
+			if (string.IsNullOrEmpty(ClientConfig.MachineId))
 			{
-				Admin.MachineId = Misc.GenerateRandomString(64, false, true, true, false, false, false, false, false);
+				ClientConfig.MachineId = Common.Providers.PasswordGenerator.Generate(64, false, true, true, false, false, false, false, false);
 			}
 
 			LoginName = name;
 
 			await OpenConnection().ContinueWith(async (previous) =>
 			{
-				SendMessage(Blackbox.purchasable(), Admin.MachineId, name);
+				SendMessage(Blackbox.purchasable(), ClientConfig.MachineId, name);
 			});
 
 			UserRights.Apply(code, rights);
@@ -232,7 +233,7 @@ namespace Common.Client
 			bool success = false;
 			try
 			{
-				string url = ServerSettings.BaseUrl + Blackbox.extraOver() + Admin.MachineId + Blackbox.optMarginLine();
+				string url = ServerSettings.BaseUrl + Blackbox.extraOver() + ClientConfig.MachineId + Blackbox.optMarginLine();
 
 				HttpResponseMessage response = await Http.SendAsync(CreateRequest(HttpMethod.Get, url));
 

@@ -24,19 +24,19 @@ namespace Common.Client.Mac
 				_cursorHandles[ cursorType ] = NSCursor.ArrowCursor.Handle;
 			}
 
-			_cursorHandles[ CursorType.Crosshair ] = NSCursor.CrosshairCursor.Handle;
-			_cursorHandles[ CursorType.IBlack ] = NSCursor.IBeamCursor.Handle;
-			_cursorHandles[ CursorType.SizeNs ] = NSCursor.ResizeUpDownCursor.Handle;
-			_cursorHandles[ CursorType.SizeWe ] = NSCursor.ResizeLeftRightCursor.Handle;
+			_cursorHandles[ CursorType.Cross ] = NSCursor.CrosshairCursor.Handle;
+			_cursorHandles[ CursorType.IBeam ] = NSCursor.IBeamCursor.Handle;
+			_cursorHandles[ CursorType.SizeNS ] = NSCursor.ResizeUpDownCursor.Handle;
+			_cursorHandles[ CursorType.SizeWE ] = NSCursor.ResizeLeftRightCursor.Handle;
 			_cursorHandles[ CursorType.Hand ] = NSCursor.PointingHandCursor.Handle;
 
 			_systemCursorsType = new Dictionary< IntPtr , CursorType >
 			{
 				{ NSCursor.ArrowCursor.Handle , CursorType.Arrow },
-				{ NSCursor.CrosshairCursor.Handle , CursorType.Crosshair },
-				{ NSCursor.IBeamCursor.Handle , CursorType.IBlack },
-				{ NSCursor.ResizeUpDownCursor.Handle , CursorType.SizeNs },
-				{ NSCursor.ResizeLeftRightCursor.Handle , CursorType.SizeWe },
+				{ NSCursor.CrosshairCursor.Handle , CursorType.Cross },
+				{ NSCursor.IBeamCursor.Handle , CursorType.IBeam },
+				{ NSCursor.ResizeUpDownCursor.Handle , CursorType.SizeNS },
+				{ NSCursor.ResizeLeftRightCursor.Handle , CursorType.SizeWE },
 				{ NSCursor.PointingHandCursor.Handle , CursorType.Hand }
 			};
 
@@ -62,10 +62,10 @@ namespace Common.Client.Mac
 			_systemCursorsData.Clear();
 
 			LoadSystemCursor( NSCursor.ArrowCursor, CursorType.Arrow );
-			LoadSystemCursor( NSCursor.CrosshairCursor , CursorType.Crosshair );
-			LoadSystemCursor( NSCursor.IBeamCursor , CursorType.IBlack );
-			LoadSystemCursor( NSCursor.ResizeUpDownCursor , CursorType.SizeNs );
-			LoadSystemCursor( NSCursor.ResizeLeftRightCursor , CursorType.SizeWe );
+			LoadSystemCursor( NSCursor.CrosshairCursor , CursorType.Cross );
+			LoadSystemCursor( NSCursor.IBeamCursor , CursorType.IBeam );
+			LoadSystemCursor( NSCursor.ResizeUpDownCursor , CursorType.SizeNS );
+			LoadSystemCursor( NSCursor.ResizeLeftRightCursor , CursorType.SizeWE );
 			LoadSystemCursor( NSCursor.PointingHandCursor , CursorType.Hand );
 
 			LoadCursorsFromDefaults();
@@ -79,10 +79,10 @@ namespace Common.Client.Mac
 			try
 			{
 				//Resize NorthSouth
-				LoadSystemCursor( GetCursor( DefaultSettings.ResizeUpDownSelector ), CursorType.SizeNs );
+				LoadSystemCursor( GetCursor( DefaultSettings.ResizeUpDownSelector ), CursorType.SizeNS );
 
 				//Resize WestEast
-				LoadSystemCursor( GetCursor( DefaultSettings.ResizeLeftRightSelector ), CursorType.SizeWe );
+				LoadSystemCursor( GetCursor( DefaultSettings.ResizeLeftRightSelector ), CursorType.SizeWE );
 
 				//CopyDragCursor
 				LoadSystemCursor( GetCursor( DefaultSettings.DragCopyCursorSelector ), CursorType.Copy );

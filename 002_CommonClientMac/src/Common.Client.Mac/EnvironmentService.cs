@@ -84,7 +84,7 @@ namespace Common.Client.Mac
 		public string GetProductUuid( )
 		{
 			string uuid = string.Empty;
-			Regex regex = new Regex( "IOPlatformUUID = (.+)" );
+			Regex regex = new Regex( "\"IOPlatformUUID\" = \"(.+)\"" );
 
 			try
 			{

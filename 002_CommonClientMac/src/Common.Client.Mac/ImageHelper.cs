@@ -90,8 +90,8 @@ namespace Common.Client.Mac
             }
             else
             {
-                destinationHeight = maxWidth;
-                destinationWidth = maxWidth * imgratio;
+                destinationHeight = maxHeight;
+                destinationWidth = maxHeight * imgratio;
             }
 
             // make sure we fit in..

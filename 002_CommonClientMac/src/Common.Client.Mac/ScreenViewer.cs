@@ -171,7 +171,7 @@ namespace Common.Client.Mac
 
 						if( refresh )
 						{
-							if( !VideoRecordingState.Pending.Equals( SessionRecorder.Recorder.RecordingState ) && !VideoRecordingState.Running.Equals( SessionRecorder.Recorder.RecordingState ) )
+							if( VideoRecordingState.GoingToRecord.Equals( SessionRecorder.Recorder.RecordingState ) || VideoRecordingState.Recording.Equals( SessionRecorder.Recorder.RecordingState ) )
 							{
 								ThreadPool.QueueUserWorkItem(
 									delegate( object state )
@@ -180,8 +180,8 @@ namespace Common.Client.Mac
 								var currentScreenCopy = CurrentOriginalImage.Copy() as NSImage;
 								if( currentScreenCopy != null )
 								{
-									SessionRecorder.Recorder.AddFrame( recordedFrameId,
-										new FrameImage
+									SessionRecorder.Recorder.AddImage( recordedFrameId,
+										new NSImageRecord
 										{
 											Timestamp = frame.SentTime,
 											Width = (int) currentScreenCopy.CGImage.Width,
@@ -192,7 +192,7 @@ namespace Common.Client.Mac
 											MousePercentageY = SessionRecorder.MousePercentageY
 										} );
 								}
-							}, SessionRecorder.Recorder.GetFrameId() - 1 );
+							}, SessionRecorder.Recorder.NextFrameNumber() - 1 );
 							}
 						}
 

@@ -28,5 +28,7 @@ public enum CursorType : byte {
     PanSW = 24,
     PanWest = 25,
     Hand = 26,
-    Arrow = 27
+    Arrow = 27,
+    Copy = 28,
+    Link = 29
 }

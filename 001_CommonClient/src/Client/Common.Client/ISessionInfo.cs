@@ -1,6 +1,6 @@
 namespace Common.Client.Abstractions {
     public interface IFrameEncoder<TImage> : System.IDisposable {
-        System.Action<global::녳.놉> FrameEncoded { get; }
+        System.Action<global::Common.Client.Messages.ScreenFrame> FrameEncoded { get; }
 
         int Encode(TImage image, long timestamp, bool forceKeyFrame, bool isLastFrame);
         int Encode(byte[] data, int width, int height, long timestamp, bool forceKeyFrame, bool isLastFrame, int stride);

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using Common.Models;
+using Common.Providers;
 using log4net;
 
 namespace Common.Client
@@ -41,11 +42,11 @@ namespace Common.Client
 
                 if (PasswordCanContain == null || PasswordMustContainAtLeast == null)
                 {
-                    password = PasswordChecker.GeneratePassword(PWLEN, false, true, true, false, false, false, false, false);
+                    password = PasswordGenerator.Generate(PWLEN, false, true, true, false, false, false, false, false);
                 }
                 else
                 {
-                    password = PasswordChecker.GeneratePassword(PWLEN, PasswordCanContain, PasswordMustContainAtLeast);
+                    password = PasswordGenerator.Generate(PWLEN, PasswordCanContain, PasswordMustContainAtLeast);
                 }
 
                 return password;

@@ -11,7 +11,7 @@ namespace Common.Client.Messages
 
         public string GetText()
         {
-            string text = TextId.ErrorUnexpectedError;
+            string text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorUnexpectedError);
             switch (Reason)
             {
                 case CannotConnectReason.SharerAlreadyExist:
@@ -36,7 +36,7 @@ namespace Common.Client.Messages
                     text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorInvalidLicense);
                     break;
                 case CannotConnectReason.TrialExpired:
-                    text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorTrialExpired).Replace(TextId.KeywordProductName, AppInformation.SoftwareName);
+                    text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorTrialExpired).Replace(TextId.KeywordProductName, ProductInfo.Name);
                     break;
                 case CannotConnectReason.UnauthenticatedSession:
                     text = TextManager.Get(TextId.TitleGlobalInformation, TextId.SessionUnauthenticated)
@@ -47,7 +47,7 @@ namespace Common.Client.Messages
                     text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorUnattendedComputerNotRegistered);
                     break;
                 case CannotConnectReason.UnattendedIdAlreadyExist:
-                    text = TextId.ErrorUnattendedIdAlreadyRegistered;
+                    text = TextManager.Get(TextId.TitleGlobalInformation, TextId.ErrorUnattendedIdAlreadyRegistered);
                     break;
                 case CannotConnectReason.SharerIsNotConnected:
                     text = TextManager.Get(TextId.ErrorIsNotSharing, TextId.ErrorSharerIsNotConnected);

@@ -88,13 +88,13 @@ namespace Common.Client.Messages
             switch (Status)
             {
                 case Statuses.InvalidCredentials:
-                    message = MessageBox.Content(lang.bl.놙놹(), lang.bl.뇋놜());
+                    message = TextManager.Get(lang.bl.놙놹(), lang.bl.뇋놜());
                     break;
                 case Statuses.SharerIsNotConnected:
-                    message = MessageBox.Content(lang.bl.놙뇆(), lang.bl.뇋놻());
+                    message = TextManager.Get(lang.bl.놙뇆(), lang.bl.뇋놻());
                     break;
                 case Statuses.UserIsNotAnAdmin:
-                    message = MessageBox.Content(lang.bl.놙놹(), lang.bl.뇋놤());
+                    message = TextManager.Get(lang.bl.놙놹(), lang.bl.뇋놤());
                     break;
             }
 

@@ -1,13 +1,13 @@
 using System.Collections.Concurrent;
-using 녳;
+using Common.Client.Messages;
 
 namespace 놆
 {
     public class ChatEntry
     {
-        private 놪 chatMessage = null;
+        private ChatMessage chatMessage = null;
 
-        public 놪 ChatMessage
+        public ChatMessage ChatMessage
         {
             get => chatMessage;
             set => chatMessage = value;
@@ -25,8 +25,8 @@ namespace 놆
 
         /// <summary>
         /// Translations of the <see cref="ChatMessage"/><br/>
-        /// - Key: <see cref="뇀.EnglishLanguageName"/><br/>
-        /// - Value:<see cref="뇀.Text"/>
+        /// - Key: <see cref="TranslatedChatText.EnglishLanguageName"/><br/>
+        /// - Value:<see cref="TranslatedChatText.Text"/>
         /// </summary>
         public ConcurrentDictionary<string, string> TranslatedText
         {

@@ -1,5 +1,5 @@
 using System;
-using 녳.놅;
+using Common.Streaming;
 using bl = a.bl;
 
 namespace 놆
@@ -7,7 +7,7 @@ namespace 놆
     public static class CaptureConfig
     {
         private const int DEFAULT_LIVE_MAX_ENCODING_FPS = 5;
-        private const int VIDEO_DIMENSION_MAXIMUM = 16383;
+        private const int VIDEO_DIMENSION_MAXIMUM = 16382;
         internal const bool DEFAULT_HIGH_QUALITY = true;
         internal const int DEFAULT_CAPTURE_FPS = 30;
         internal const int DEFAULT_LIVE_DS_60 = 120;

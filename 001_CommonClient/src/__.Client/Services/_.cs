@@ -6,7 +6,9 @@ using IniParser.Exceptions;
 using IniParser.Model;
 using log4net;
 using System.Text.RegularExpressions;
-using 녳.놅;
+using Common.Client;
+using Common.Providers;
+using Common.Streaming;
 using bl = a.bl;
 
 namespace 놆
@@ -45,13 +47,13 @@ namespace 놆
                         return string.Empty;
                     }
 
-                    return 놨.녳.ahb(MachineId, hashedPassword);
+                    return Encryption.StringCipher.Decrypt(MachineId, hashedPassword);
                 }
 
                 set
                 {
 
-                    data[bl.녳뇞()][bl.녳뇤()] = 놨.녳.놆(MachineId, value);
+                    data[bl.녳뇞()][bl.녳뇤()] = Encryption.StringCipher.Encrypt(MachineId, value);
                     WriteData();
                 }
             }
@@ -95,7 +97,7 @@ namespace 놆
 
         public static Action<string, IniData> LoadFileAction = (filename, dataToMerge) =>
         {
-            녺.놆(filename, () =>
+            FileLock.Run(filename, () =>
             {
                 try
                 {
@@ -129,7 +131,7 @@ namespace 놆
         {
             try
             {
-                녺.놆(filename, () =>
+                FileLock.Run(filename, () =>
                 {
                     try
                     {
@@ -154,7 +156,7 @@ namespace 놆
             LoadConfig();
             if (string.IsNullOrWhiteSpace(MachineId))
             {
-                MachineId = 놡.놆(64, false, true, true, false, false, false, false, false);
+                MachineId = PasswordGenerator.Generate(64, false, true, true, false, false, false, false, false);
             }
         }
 
@@ -586,12 +588,12 @@ namespace 놆
                     return string.Empty;
                 }
 
-                return 놨.녳.ahb(MachineId, hashedPassword);
+                return Encryption.StringCipher.Decrypt(MachineId, hashedPassword);
             }
 
             set
             {
-                data[bl.녳놆()][bl.녳놲()] = 놨.녳.놆(MachineId, value);
+                data[bl.녳놆()][bl.녳놲()] = Encryption.StringCipher.Encrypt(MachineId, value);
                 WriteData();
             }
         }

@@ -1,10 +1,10 @@
 namespace Common.Client.Abstractions {
     public interface ISessionMessageSender {
-        void Send(global::녳.놪 message, bool force = false);
+        void Send(global::Common.Client.Messages.ChatMessage message, bool force = false);
     }
 
     public interface IMessageHandler {
-        void Handle(global::놆.뇁 message);
+        void Handle(global::Common.Client.Message message);
     }
 
     public interface IDirectMessageReceiver {
@@ -22,7 +22,7 @@ namespace Common.Client.Abstractions {
         TImage                   CurrentOriginalImage { get; }
 
         System.Threading.CancellationTokenSource framesToDisplayCancellationTokenSource { get; }
-        System.Collections.Concurrent.BlockingCollection<global::녳.놉> FramesToDisplay { get; }
+        System.Collections.Concurrent.BlockingCollection<global::Common.Client.Messages.ScreenFrame> FramesToDisplay { get; }
         bool DoDisplayFrames { get; set; }
         long NbFrames        { get; set; }
         long LastNbFrames    { get; set; }
@@ -30,9 +30,9 @@ namespace Common.Client.Abstractions {
 
         int               SharerWidth      { get; }
         int               SharerHeight     { get; }
-        global::녳.놉 LastFrameAdded { get; }
+        global::Common.Client.Messages.ScreenFrame LastFrameAdded { get; }
 
-        bool TryAddFrame(global::녳.놉 frame, out long frameNumber);
+        bool TryAddFrame(global::Common.Client.Messages.ScreenFrame frame, out long frameNumber);
         void StartDisplayingFrames();
         void StopDisplayingFrames();
     }
@@ -54,6 +54,6 @@ namespace Common.Client.Abstractions {
     }
 
     public interface IEventReporter {
-        void Report(string eventName, global::놆.뇨 data = null);
+        void Report(string eventName, global::Common.Client.Function.AnalyticInfo data = null);
     }
 }

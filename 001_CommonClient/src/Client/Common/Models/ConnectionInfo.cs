@@ -267,7 +267,7 @@ namespace Common.Models
                     case ConnectionRole.UnattendedSharer:
                     {
                         // add support for parsing a port in the connection string
-                        var pHostItems = host.Split(':');
+                        var pHostItems = connectionString.Authority.Split(':');
                         if (pHostItems.Length.Equals(2) && int.TryParse(pHostItems[1], out var port))
                         {
                             connectionInfo.relayHostname = pHostItems[0];

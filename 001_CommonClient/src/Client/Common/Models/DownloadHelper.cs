@@ -198,7 +198,7 @@ namespace Common.Models
 
                 _messageTransitInfo?.RaiseStatusChanged(fields);
 
-                AchievementManager.ShowProgress(Api.Models.Achievements.fileTransfer);
+                AchievementManager.ShowProgress(Api.Models.Achievements.UploadFile);
             }
             catch (Exception ex)
             {

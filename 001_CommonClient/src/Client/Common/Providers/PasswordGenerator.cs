@@ -24,10 +24,10 @@ namespace Common.Providers
                 return Generate(length, false, true, true, false, false, false, false, false);
             }
 
-            return Generate(length, dictionary[PasswordElement.IncludeUpper], dictionary[PasswordElement.IncludeLower],
-                dictionary[PasswordElement.IncludeNumbers], dictionary[PasswordElement.IncludeSpecial],
-                dictionaryIncludeCount[PasswordElement.IncludeUpper], dictionaryIncludeCount[PasswordElement.IncludeLower], dictionaryIncludeCount[PasswordElement.IncludeNumbers],
-                dictionaryIncludeCount[PasswordElement.IncludeSpecial]);
+            return Generate(length, dictionary[PasswordElement.Uppercase], dictionary[PasswordElement.Lowercase],
+                dictionary[PasswordElement.NumericChar], dictionary[PasswordElement.SpecialChar],
+                dictionaryIncludeCount[PasswordElement.Uppercase], dictionaryIncludeCount[PasswordElement.Lowercase], dictionaryIncludeCount[PasswordElement.NumericChar],
+                dictionaryIncludeCount[PasswordElement.SpecialChar]);
         }
 
         /// <summary>
@@ -65,9 +65,9 @@ namespace Common.Providers
             }
         }
 
-        private static readonly string UpperCaseCharacters = "";
-        private static readonly string LowerCaseCharacters = "";
-        private static readonly string SpecialCharacters = "";
+        private static readonly string UpperCaseCharacters = "ABCDEFGHIJKLMNOPQRSTUVWXYZ";
+        private static readonly string LowerCaseCharacters = "abcdefghijklmnopqrstuvwxyz";
+        private static readonly string SpecialCharacters = "!@#$%^&*()-_=+[]{}<>?";
         internal static readonly string ExcludedCharacters = "";
     }
 }

@@ -5,6 +5,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Common.Models;
+using Common.Streaming;
+using 놆;
 
 namespace Common.Client.VideoPerformance
 {
@@ -40,7 +42,7 @@ namespace Common.Client.VideoPerformance
 
         public VideoQualityManager()
         {
-            UpdateQuality(ConfigFile.VideoQuality, false);
+            UpdateQuality(ClientConfig.VideoQuality, false);
         }
         public double GetAverageRoundTripTimes()
         {
@@ -84,7 +86,7 @@ namespace Common.Client.VideoPerformance
         {
             if (saveUserPreference)
             {
-                ConfigFile.VideoQuality = quality;
+                ClientConfig.VideoQuality = quality;
             }
 
             lock (_currentQualitySyncRoot)
@@ -108,7 +110,7 @@ namespace Common.Client.VideoPerformance
         public bool Recalculate(out VideoQuality expectedQuality)
         {
             expectedQuality = _currentEffectiveVideoQuality;
-            if (!VideoQuality.Automatic.Equals(ConfigFile.VideoQuality) || _lastRoundTripTimes.Count < _rttThreshold - 1)
+            if (!VideoQuality.Automatic.Equals(ClientConfig.VideoQuality) || _lastRoundTripTimes.Count < _rttThreshold - 1)
             {
                 return false;
             }
@@ -127,7 +129,7 @@ namespace Common.Client.VideoPerformance
             {
                 if (delta < 0)
                     return false;
-                expectedQuality = TransferHelper.AddVideoQuality(_currentEffectiveVideoQuality,
+                expectedQuality = VideoQualityHelper.Decrease(_currentEffectiveVideoQuality,
                     (int)(stDev / QUALITY_VERY_HIGH_THRESHOLD));
                 if (expectedQuality == _currentEffectiveVideoQuality)
                 {
@@ -146,7 +148,7 @@ namespace Common.Client.VideoPerformance
 
             if (isQualityReCheckingTime) //slow down recovery
             {
-                expectedQuality = TransferHelper.AddVideoQuality(_currentEffectiveVideoQuality);
+                expectedQuality = VideoQualityHelper.Increase(_currentEffectiveVideoQuality);
 
                 if (expectedQuality == _currentEffectiveVideoQuality)
                 {

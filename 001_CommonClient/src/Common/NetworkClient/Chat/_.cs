@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Concurrent;
-using 녳;
+using Common.Client.Messages;
 using bl = a.bl;
 
 namespace 놆
@@ -14,7 +14,7 @@ namespace 놆
         {
             logAction = action;
         }
-        public bool Add(놪 chatMsg, bool bold)
+        public bool Add(ChatMessage chatMsg, bool bold)
         {
             var chatBox = new ChatEntry
             {
@@ -28,7 +28,7 @@ namespace 놆
         /// Try to Add the text value to a dictionarie, where the the key: is EnglishLanguageName, Value is a translated Text
         /// This method is thread safe
         /// </summary>
-        public bool AddTranslation(뇀 source)
+        public bool AddTranslation(TranslatedChatText source)
         {
             if (!Entries.ContainsKey(source.Id))
             {

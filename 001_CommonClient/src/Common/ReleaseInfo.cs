@@ -1,0 +1,10 @@
+namespace Common
+{
+    public static class ReleaseInfo
+    {
+        /// <summary>
+        /// Name of the environment variable that overrides the relay host.
+        /// </summary>
+        public const string brilavikServerEnvVariable = "SUPREMO_RELAY_SERVER";
+    }
+}

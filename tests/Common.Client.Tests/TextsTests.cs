@@ -1,0 +1,95 @@
+using Common.Client.Messages;
+using Xunit;
+
+namespace Common.Client.Tests;
+
+// K2: the texts of the messages, from the English texts file that ships inside Common.Client.
+public class TextsTests
+{
+    // An English sentence (or several): starts with a capital, ends with a stop, no id or unreplaced %Keyword% left.
+    private static void AssertEnglish(string text)
+    {
+        Assert.Matches(@"^[A-Z][A-Za-z0-9 ,.:'()\-\r\n]* [A-Za-z0-9 ,.:'()\-\r\n]*[.?]$", text);
+    }
+
+    public static TheoryData<CannotConnectReason> Reasons => new(Enum.GetValues<CannotConnectReason>());
+
+    [Theory]
+    [MemberData(nameof(Reasons))]
+    public void CannotConnectMessage_GivesAnEnglishTextForEachReason(CannotConnectReason reason)
+    {
+        Assert.True(Message.TryParse(new CannotConnectMessage(reason).GetBytes(), out Message message));
+
+        AssertEnglish(((CannotConnectMessage)message).GetText());
+    }
+
+    [Fact]
+    public void CannotConnectMessage_TrialExpiredNamesTheProduct()
+    {
+        string text = new CannotConnectMessage(CannotConnectReason.TrialExpired).GetText();
+
+        Assert.Contains(ProductInfo.Name, text);
+        Assert.DoesNotContain(TextId.KeywordProductName, text);
+    }
+
+    [Fact]
+    public void CannotCaptureSessionMessage_GivesTheReasonAndWhatToCheck()
+    {
+        string[] lines = new CannotCaptureSessionMessage().GetText().Split(Environment.NewLine);
+
+        Assert.Equal(4, lines.Length);
+        AssertEnglish(lines[0]);
+        AssertEnglish(lines[1]);
+        Assert.Empty(lines[2]);
+        AssertEnglish(lines[3]);
+    }
+
+    [Theory]
+    [InlineData(RerunAsAdmin.Statuses.InvalidCredentials, "password")]
+    [InlineData(RerunAsAdmin.Statuses.SharerIsNotConnected, "connected")]
+    [InlineData(RerunAsAdmin.Statuses.UserIsNotAnAdmin, "administrator")]
+    [InlineData(RerunAsAdmin.Statuses.Pending, null)]
+    [InlineData(RerunAsAdmin.Statuses.Success, null)]
+    public void RerunAsAdmin_InformsOfEachFailure(RerunAsAdmin.Statuses status, string word)
+    {
+        string text = new RerunAsAdmin("admin", "secret", Guid.NewGuid(), false, status).GetInformativeMessage();
+
+        if (word == null)
+        {
+            Assert.Empty(text);
+            return;
+        }
+
+        AssertEnglish(text);
+        Assert.Contains(word, text);
+    }
+
+    [Theory]
+    [InlineData(TextId.ChatMessageHasBeenDeletedCommand, "deleted")]
+    [InlineData(TextId.ChatMessageHasNewTextCommand, "edited")]
+    public void ChatMessage_TurnsAnEditCommandIntoAnInformationText(string command, string word)
+    {
+        Guid id = Guid.NewGuid();
+        var sent = new ChatMessage(TextId.ChatMessageHasBeenEditedCommand, id + command);
+
+        Assert.True(Message.TryParse(sent.GetBytes(), out Message message));
+
+        var chat = (ChatMessage)message;
+        Assert.Equal("Information", chat.Username);
+        Assert.Contains(id.ToString(), chat.Text);
+        Assert.Contains(word, chat.Text);
+        Assert.DoesNotContain(TextId.KeywordMessageId, chat.Text);
+    }
+
+    [Theory]
+    [InlineData("Bob", "hello" + TextId.ChatMessageHasBeenDeletedCommand)]
+    [InlineData(TextId.ChatMessageHasBeenEditedCommand, TextId.ChatMessageHasBeenDeletedCommand)]
+    [InlineData(TextId.ChatMessageHasBeenEditedCommand, "no command")]
+    public void ChatMessage_LeavesOtherTextsAlone(string username, string text)
+    {
+        Assert.True(Message.TryParse(new ChatMessage(username, text).GetBytes(), out Message message));
+
+        Assert.Equal(username, ((ChatMessage)message).Username);
+        Assert.Equal(text, ((ChatMessage)message).Text);
+    }
+}
