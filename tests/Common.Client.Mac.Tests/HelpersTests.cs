@@ -69,7 +69,7 @@ public class HelpersTests
 
     private static string MachineUuid( )
     {
-        var id = File.ReadAllText( "/etc/machine-id" ).Trim().ToUpperInvariant();
+        var id = System.IO.File.ReadAllText( "/etc/machine-id" ).Trim().ToUpperInvariant();
         return $"{id[ ..8 ]}-{id[ 8..12 ]}-{id[ 12..16 ]}-{id[ 16..20 ]}-{id[ 20..32 ]}";
     }
 

@@ -19,6 +19,18 @@ public class ViewerTests
         public void Dispose( ) { }
     }
 
+    /// <summary>Keeps the images added to it.</summary>
+    private class Writer : IVideoFileWriter< NSImage >
+    {
+        private long _number;
+        public readonly System.Collections.Concurrent.ConcurrentDictionary< long , RecordedImage< NSImage > > Images = new();
+        public VideoRecordingState RecordingState { get; set; }
+        public long NextFrameNumber( ) => Interlocked.Increment( ref _number );
+        public void AddImage( long frameNumber , RecordedImage< NSImage > image ) => Images[ frameNumber ] = image;
+        public bool SetRecordingState( VideoRecordingState state ) { RecordingState = state; return true; }
+        public void Dispose( ) { }
+    }
+
     private static ScreenFrame Frame( long id , bool key = false , long keyId = 1 ) =>
         new ScreenFrame( 1 , id , key , key ? id : keyId , DateTime.Now , new[] { (byte)id } , false );
 
@@ -107,5 +119,32 @@ public class ViewerTests
         Assert.Equal( 0 , viewer.LastFrameAdded.KeyFrameId );
         Assert.True( Add( viewer , Frame( 1 , key: true ) , out _ ) );
         Assert.Equal( 3 , viewer.FramesToDisplay.Count );
+    }
+
+    [Theory]
+    [InlineData( VideoRecordingState.NotRecording , 0 )]
+    [InlineData( VideoRecordingState.Paused , 0 )]
+    [InlineData( VideoRecordingState.GoingToRecord , 2 )]
+    [InlineData( VideoRecordingState.Recording , 2 )]
+    public void DisplayThreadDecodesFramesAndHandsThemToTheRecorder( VideoRecordingState state , int recorded )
+    {
+        var writer = new Writer { RecordingState = state };
+        var recorder = new ScreenSessionRecorder< NSImage >( writer ) { MousePercentageX = 0.5f };
+        var viewer = new ScreenViewer( new ScreenDecoder< NSImage >( new Decoder() ) , recorder );
+
+        Add( viewer , Frame( 1 , key: true ) , out _ );
+        Add( viewer , Frame( 2 ) , out _ );
+        SpinWait.SpinUntil( ( ) => viewer.NbFrames == 2 && writer.Images.Count == recorded , 5000 );
+        Thread.Sleep( 100 );
+        viewer.DoDisplayFrames = false;
+        viewer.framesToDisplayCancellationTokenSource.Cancel();
+
+        Assert.Equal( 2 , viewer.NbFrames );
+        Assert.Equal( 4 , viewer.SharerWidth );
+        Assert.Equal( 3 , viewer.SharerHeight );
+        Assert.Equal( new byte[] { 2 , 0 , 0 , 255 } , Images.Pixel( viewer.CurrentOriginalImage.CGImage , 0 , 0 ) );
+        Assert.Same( viewer.CurrentOriginalImage , recorder.CurrentViewImage );
+        Assert.Equal( recorded , writer.Images.Count );
+        Assert.All( writer.Images.Values , image => Assert.True( image is NSImageRecord { Width: 4 , Height: 3 , MousePercentageX: 0.5f } ) );
     }
 }

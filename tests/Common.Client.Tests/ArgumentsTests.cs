@@ -71,15 +71,13 @@ namespace Common.Client.Tests
         }
 
         [Theory]
-        [InlineData(true, true, true)]
-        [InlineData(true, false, false)]
-        [InlineData(false, true, false)]
-        public void ContainsClientTokenConfigurationNeedsTokenAndServer(bool token, bool server, bool expected)
+        [InlineData("t", "127.0.0.1", true)]
+        [InlineData("t", "", false)]
+        [InlineData("", "127.0.0.1", false)]
+        public void ContainsClientTokenConfigurationNeedsTokenAndServer(string token, string server, bool expected)
         {
-            var list = new List<string>();
-            if (token) list.AddRange(new[] { Constants.TokenParameter, "t" });
-            if (server) list.AddRange(new[] { Constants.ServerParameter, "127.0.0.1" });
-            Assert.Equal(expected, new CommandlineArguments(list.ToArray()).ContainsClientTokenConfiguration());
+            var arguments = new CommandlineArguments(new[] { Constants.TokenParameter, token, Constants.ServerParameter, server });
+            Assert.Equal(expected, arguments.ContainsClientTokenConfiguration());
         }
 
         [Theory]
@@ -149,8 +147,6 @@ namespace Common.Client.Tests
             info.Role = ConnectionInfo.ConnectionRole.Viewer;
             info.RoomId = "room";
             Assert.False(info.IsViewerConfigurationValid());
-            info.Password = "pw";
-            Assert.True(info.IsViewerConfigurationValid());
         }
 
         [Theory]

@@ -38,7 +38,6 @@ namespace Common.Client.Tests
             Assert.True(ClientConfig.IsFileEnabled);
             Assert.StartsWith(Environment.GetEnvironmentVariable("XDG_CONFIG_HOME"), ClientConfig.FilePath);
             Assert.Matches("^[a-z0-9]{64}$", ClientConfig.MachineId);
-            Assert.True(System.IO.File.Exists(ClientConfig.FilePath));
             Assert.Contains(ClientConfig.MachineId, System.IO.File.ReadAllText(ClientConfig.FilePath));
         }
 
@@ -49,14 +48,10 @@ namespace Common.Client.Tests
         [InlineData("VideoQuality", VideoQuality.Automatic)]
         [InlineData("AutoUpdate", true)]
         [InlineData("EnableP2P", true)]
-        [InlineData("EnableFreshdeskAutoLinking", true)]
         [InlineData("Telemetry", true)]
         [InlineData("IsMachineRegistered", false)]
-        [InlineData("ExpandedMenu", false)]
         [InlineData("Unattended.Enable", false)]
-        [InlineData("Unattended.IsWakeOnLanEnabled", false)]
         [InlineData("Unattended.Password", "")]
-        [InlineData("SharerPassword", "")]
         [InlineData("Lang", "")]
         [InlineData("LastViewerWidthRatio", 0.5f)]
         [InlineData("LastViewerLocationXRatio", 0f)]

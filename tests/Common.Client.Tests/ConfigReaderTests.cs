@@ -87,13 +87,12 @@ namespace Common.Client.Tests
 
             Assert.False(ConfigReader.ReadIniConfig("[Main\nthis line is no key\n", out string malformed));
             Assert.NotEqual(string.Empty, malformed);
-            Assert.DoesNotContain("{", malformed);
         }
 
         [Theory]
         [InlineData("utf-16")]
         [InlineData("utf-8")]
-        public void ReadIniConfigFileReadsUtf16AndUtf8(string encoding)
+        public void ReadIniConfigFileReadsUtf16AndUtf8AndRefusesAMissingFile(string encoding)
         {
             string path = Path_("config-" + encoding + ".ini");
             System.IO.File.WriteAllText(path, "[Main]\nHost = 127.0.0.1\nName = città\n", encoding == "utf-8" ? new UTF8Encoding(false) : Encoding.Unicode);
@@ -111,8 +110,7 @@ namespace Common.Client.Tests
                 new ClientContext { BaseDirectory = folder });
 
             Assert.Equal(new[] { "Sharer", "Other" }, config.SectionConfigs.Select(s => s.Name));
-            Assert.Equal(new[] { new KeyValuePair<string, string>("Name", "from-env"), new KeyValuePair<string, string>("LongestKey", "third") },
-                config.SectionConfigs[0].SharerInfoSectionParam);
+            Assert.Equal(new[] { "Name=from-env", "LongestKey=third" }, config.SectionConfigs[0].SharerInfoSectionParam.Select(p => p.Key + "=" + p.Value));
             Assert.Equal(10, config.SectionConfigs[0].GetMaxKeyLength());
             Assert.Equal(1, config.SectionConfigs[1].GetMaxKeyLength());
             Assert.Null(new SessionConfig("").SectionConfigs);

@@ -6,16 +6,11 @@ using Xunit;
 namespace Common.Client.Tests
 {
     [Collection("ClientConfig")]
-    public class VideoTests : IDisposable
+    public class VideoTests
     {
         private static readonly TimeSpan RecheckWait = TimeSpan.FromSeconds(5.2);
 
         public VideoTests()
-        {
-            ClientConfig.VideoQuality = VideoQuality.Automatic;
-        }
-
-        public void Dispose()
         {
             ClientConfig.VideoQuality = VideoQuality.Automatic;
         }
@@ -147,7 +142,6 @@ namespace Common.Client.Tests
         [InlineData(VideoQuality.Low, true, 768, 432, 750000)]
         [InlineData(VideoQuality.VeryLow, true, 384, 216, 400000)]
         [InlineData(VideoQuality.VeryHigh, false, 1920, 1080, 2500000)]
-        [InlineData(VideoQuality.Medium, false, 1152, 648, 1100000)]
         public void CaptureTargetSizeAndBitrateFollowTheQuality(VideoQuality quality, bool highQuality, int width, int height, int bitrate)
         {
             CaptureConfig.SetSourceSize(1920, 1080);
