@@ -3,6 +3,7 @@ using Common.Client.Abstractions;
 using Common.Client.Mac;
 using Common.Client.Messages;
 using CoreGraphics;
+using Foundation;
 using Xunit;
 
 namespace Common.Client.Mac.Tests;
@@ -122,12 +123,13 @@ public class ViewerTests
     }
 
     [Theory]
-    [InlineData( VideoRecordingState.NotRecording , 0 )]
-    [InlineData( VideoRecordingState.Paused , 0 )]
-    [InlineData( VideoRecordingState.GoingToRecord , 2 )]
-    [InlineData( VideoRecordingState.Recording , 2 )]
-    public void DisplayThreadDecodesFramesAndHandsThemToTheRecorder( VideoRecordingState state , int recorded )
+    [InlineData( VideoRecordingState.NotRecording , 0 , false )]
+    [InlineData( VideoRecordingState.Paused , 0 , true )]
+    [InlineData( VideoRecordingState.GoingToRecord , 2 , true )]
+    [InlineData( VideoRecordingState.Recording , 2 , false )]
+    public void DisplayThreadDecodesFramesAndHandsThemToTheRecorder( VideoRecordingState state , int recorded , bool isRecording )
     {
+        NSNotificationCenter.DefaultCenter.PostNotificationName( DefaultSettings.IsRecordingEvent , NSNumber.FromBoolean( isRecording ) );
         var writer = new Writer { RecordingState = state };
         var recorder = new ScreenSessionRecorder< NSImage >( writer ) { MousePercentageX = 0.5f };
         var viewer = new ScreenViewer( new ScreenDecoder< NSImage >( new Decoder() ) , recorder );
@@ -138,12 +140,13 @@ public class ViewerTests
         Thread.Sleep( 100 );
         viewer.DoDisplayFrames = false;
         viewer.framesToDisplayCancellationTokenSource.Cancel();
+        NSNotificationCenter.DefaultCenter.PostNotificationName( DefaultSettings.IsRecordingEvent , NSNumber.FromBoolean( true ) );
 
         Assert.Equal( 2 , viewer.NbFrames );
         Assert.Equal( 4 , viewer.SharerWidth );
         Assert.Equal( 3 , viewer.SharerHeight );
         Assert.Equal( new byte[] { 2 , 0 , 0 , 255 } , Images.Pixel( viewer.CurrentOriginalImage.CGImage , 0 , 0 ) );
-        Assert.Same( viewer.CurrentOriginalImage , recorder.CurrentViewImage );
+        Assert.Same( isRecording ? viewer.CurrentOriginalImage : null , recorder.CurrentViewImage );
         Assert.Equal( recorded , writer.Images.Count );
         Assert.All( writer.Images.Values , image => Assert.True( image is NSImageRecord { Width: 4 , Height: 3 , MousePercentageX: 0.5f } ) );
     }

@@ -64,10 +64,10 @@ namespace Client.Networking
 
         public Hosting(Action<string> infoLogginAction, Action<Message> dataReceivedAction, Action<DirectConnectionChangeEvent> directConnectionChangeEventAction)
         {
-            GetLocalIpAddress();
             _infoLogginAction = infoLogginAction;
             _directConnectionChangeEventAction = directConnectionChangeEventAction;
             _dataReceivedAction = dataReceivedAction;
+            GetLocalIpAddress();
             _infoLogginAction.Invoke($"P2P networking started at {DateTimeOffset.Now}");
 
             _messageBuffer = new MessageBuffer(_infoLogginAction, HandleRecomposedMessage, ref _cancellationTokenSource);

@@ -9,7 +9,7 @@ namespace Common.Client.VideoPerformance
     /// </summary>
     public static class StabilityCalculator
     {
-        public const int CHECK_PERIOD_SECONDS = 5;
+        private const int CHECK_PERIOD_SECONDS = 5;
 
         public static void ComputeDegradingStepFromMeasureRtt(VideoQuality quality, out int framesPerSecond, out double frameIntervalMs, out int checkPeriodSeconds, out int checkThreshold)
         {
