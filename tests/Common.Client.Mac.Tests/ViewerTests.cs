@@ -129,10 +129,10 @@ public class ViewerTests
     [InlineData( VideoRecordingState.Recording , 2 , false )]
     public void DisplayThreadDecodesFramesAndHandsThemToTheRecorder( VideoRecordingState state , int recorded , bool isRecording )
     {
-        NSNotificationCenter.DefaultCenter.PostNotificationName( DefaultSettings.IsRecordingEvent , NSNumber.FromBoolean( isRecording ) );
         var writer = new Writer { RecordingState = state };
         var recorder = new ScreenSessionRecorder< NSImage >( writer ) { MousePercentageX = 0.5f };
         var viewer = new ScreenViewer( new ScreenDecoder< NSImage >( new Decoder() ) , recorder );
+        NSNotificationCenter.DefaultCenter.PostNotificationName( DefaultSettings.IsRecordingEvent , NSNumber.FromBoolean( isRecording ) );
 
         Add( viewer , Frame( 1 , key: true ) , out _ );
         Add( viewer , Frame( 2 ) , out _ );
