@@ -8,15 +8,15 @@ namespace Common.Client.Tests
     public class NetworkTests
     {
         [Fact]
-        public async Task WakeOnLanSendsThreeMagicPacketsForAnAddressOfThisMachine()
+        public async Task WakeOnLanSendsThreeMagicPacketsToABroadcastAddress()
         {
             List<string> macs = NetworkHelper.GetMacAddresses();
             string mac = macs.FirstOrDefault() ?? "0011223344AB";
             byte[] macBytes = NetworkHelper.HexToBytes(mac);
             byte[] expected = Enumerable.Repeat((byte)0xFF, 6).Concat(Enumerable.Repeat(macBytes, 16).SelectMany(b => b)).ToArray();
 
-            using var listener = new UdpClient(new IPEndPoint(IPAddress.Loopback, 9));
-            Task sending = Task.Run(() => NetworkHelper.WakeOnLan("127.0.0.1", mac));
+            using var listener = new UdpClient(new IPEndPoint(IPAddress.Any, 9));
+            Task sending = Task.Run(() => NetworkHelper.WakeOnLan("127.255.255.255", mac));
             for (int i = 0; i < 3; i++)
             {
                 UdpReceiveResult received = await listener.ReceiveAsync().WaitAsync(TimeSpan.FromSeconds(5));

@@ -49,7 +49,7 @@ namespace Common.Client
 				IEnumerable<byte> header = Enumerable.Repeat<byte>(byte.MaxValue, 6);
 				IEnumerable<byte> body = Enumerable.SelectMany(Enumerable.Repeat(macBytes, 16), (byte[] bytes) => bytes);
 				byte[] packet = Enumerable.ToArray(Enumerable.Concat(header, body));
-				using (UdpClient client = new UdpClient(family))
+				using (UdpClient client = new UdpClient(family) { EnableBroadcast = true })
 				{
 					IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(broadcastAddress), 9);
 					for (int attempt = 0; attempt < 3; attempt++)
