@@ -34,9 +34,12 @@ internal static class Recordings
         MousePercentageY = 0.5f
     };
 
+    private static readonly FieldInfo NextFrameToWrite = typeof( MacVideoFileWriter ).GetField( "nextFrameToWrite" , BindingFlags.NonPublic | BindingFlags.Instance );
+
     /// <summary>
-    /// Adds the images as the viewer does (numbered NextFrameNumber() - 1), each once the writer has taken the one
-    /// before or has left it; returns how many it took.
+    /// Adds the images as the viewer does (numbered NextFrameNumber() - 1), each once the writer has finished with
+    /// the one before (its next frame to write has moved past it) or cannot take it (not recording); returns how
+    /// many it took.
     /// </summary>
     public static int Add( MacVideoFileWriter writer , IEnumerable< NSImageRecord > images )
     {
@@ -46,7 +49,8 @@ internal static class Recordings
             var number = writer.NextFrameNumber() - 1;
             writer.AddImage( number , image );
             var wait = Stopwatch.StartNew();
-            while( writer.ImagesToRecord.ContainsKey( number ) && wait.ElapsedMilliseconds < 700 )
+            while( (long)NextFrameToWrite.GetValue( writer ) <= number && wait.Elapsed < TimeSpan.FromSeconds( 30 )
+                && writer.RecordingState is VideoRecordingState.GoingToRecord or VideoRecordingState.Recording )
                 Thread.Sleep( 10 );
             taken += writer.ImagesToRecord.ContainsKey( number ) ? 0 : 1;
         }
