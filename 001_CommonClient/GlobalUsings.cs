@@ -1,7 +1,6 @@
-// Joins of the obfuscated references to the classes that hold them (see shared/gaps.md).
+// The files call some classes by other names than the ones they are declared under; each alias points those
+// callers at the class that holds the members.
 global using lang = a;
-
-// texts and constants
 
 // messages, direct connection and file transfer
 global using SubnetHelper = Common.Client.IPAddressExtensions;

@@ -99,17 +99,15 @@ namespace AppKit
         public NFloat RedComponent { get; }
         public NFloat GreenComponent { get; }
         public NFloat BlueComponent { get; }
-        public NFloat AlphaComponent { get; }
 
-        private NSColor( NFloat red , NFloat green , NFloat blue , NFloat alpha )
+        private NSColor( NFloat red , NFloat green , NFloat blue )
         {
             RedComponent = red;
             GreenComponent = green;
             BlueComponent = blue;
-            AlphaComponent = alpha;
         }
 
-        public static NSColor FromCalibratedRgba( NFloat red , NFloat green , NFloat blue , NFloat alpha ) => new NSColor( red , green , blue , alpha );
+        public static NSColor FromCalibratedRgba( NFloat red , NFloat green , NFloat blue , NFloat alpha ) => new NSColor( red , green , blue );
     }
 
     /// <summary>The stand-in device has two screens side by side, the first holding the menu bar.</summary>

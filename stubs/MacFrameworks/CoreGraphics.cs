@@ -72,14 +72,11 @@ namespace CoreGraphics
 
     public class CGColorSpace : IDisposable
     {
-        public string Name { get; }
-
-        private CGColorSpace( string name )
+        private CGColorSpace( )
         {
-            Name = name;
         }
 
-        public static CGColorSpace CreateSrgb( ) => new CGColorSpace( "kCGColorSpaceSRGB" );
+        public static CGColorSpace CreateSrgb( ) => new CGColorSpace();
 
         public void Dispose( )
         {

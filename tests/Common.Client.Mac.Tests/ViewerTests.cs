@@ -28,8 +28,6 @@ public class ViewerTests
         public VideoRecordingState RecordingState { get; set; }
         public long NextFrameNumber( ) => Interlocked.Increment( ref _number );
         public void AddImage( long frameNumber , RecordedImage< NSImage > image ) => Images[ frameNumber ] = image;
-        public bool SetRecordingState( VideoRecordingState state ) { RecordingState = state; return true; }
-        public void Dispose( ) { }
     }
 
     private static ScreenFrame Frame( long id , bool key = false , long keyId = 1 ) =>

@@ -1,5 +1,3 @@
-using System;
-
 namespace Common.Client.Mac
 {
 	/// <summary>
@@ -7,24 +5,5 @@ namespace Common.Client.Mac
 	/// </summary>
 	public interface IEnvironmentService
 	{
-		object GetConfigurationValue( string section, string key, object defaultValue );
-
-		void AddConfigurationValue( string section, string key, object value, object defaultValue );
-
-		void AddOrUpdateConfigurationValue( object section, string key, string value );
-
-		string GetOsVersion( Action<string> logAction = null );
-
-		int GetScreenWidth();
-
-		int GetScreenHeight();
-
-		int GetScreensCount();
-
-		string GetComputerName( );
-
-		string GetUserName( );
-
-		string GetProductUuid( );
 	}
 }

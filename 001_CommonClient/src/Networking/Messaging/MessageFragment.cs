@@ -38,11 +38,6 @@ namespace Common.Client.Networking.Messaging
             return ComputeHashCode(MessageId, Index);
         }
 
-        public override bool Equals(object obj)
-        {
-            return obj is MessageFragment other && other.MessageId == MessageId && other.Index == Index;
-        }
-
         public override byte[] ToArray()
         {
             var data = new byte[FragmentHeaderLength + Payload.Length];

@@ -1,4 +1,3 @@
-using System;
 using System.Net;
 using System.Threading.Tasks;
 using Common.Client;
@@ -10,14 +9,7 @@ namespace Common.Client.Networking.Messaging
     {
         public static async Task<IPAddress> GetPublicIpAddressAsync()
         {
-            try
-            {
-                return await ServerClient.GetPublicAddressAsync() ?? IPAddress.None;
-            }
-            catch (Exception)
-            {
-                return IPAddress.None;
-            }
+            return await ServerClient.GetPublicAddressAsync() ?? IPAddress.None;
         }
     }
 }
