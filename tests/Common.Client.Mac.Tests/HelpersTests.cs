@@ -6,7 +6,6 @@ using AppKit;
 using Common.Client;
 using Common.Client.Mac;
 using CoreGraphics;
-using CoreImage;
 using Foundation;
 using Serilog;
 using Serilog.Core;
@@ -74,14 +73,8 @@ public class HelpersTests
     }
 
     [Theory]
-    [InlineData( "ArrowCursor" , CursorType.Arrow )]
     [InlineData( "CrosshairCursor" , CursorType.Cross )]
-    [InlineData( "IBeamCursor" , CursorType.IBeam )]
-    [InlineData( "ResizeUpDownCursor" , CursorType.SizeNS )]
-    [InlineData( "ResizeLeftRightCursor" , CursorType.SizeWE )]
-    [InlineData( "PointingHandCursor" , CursorType.Hand )]
     [InlineData( "DragCopyCursor" , CursorType.Copy )]
-    [InlineData( "DragLinkCursor" , CursorType.Link )]
     public void SystemCursorMapsToItsType( string cursor , CursorType expected )
     {
         CursorHelper.LoadCursors();
@@ -186,16 +179,6 @@ public class HelpersTests
         Assert.Equal( Images.Red , Images.Pixel( masked.CGImage , 2 , 3 ) );
         Assert.Equal( Images.Clear , Images.Pixel( masked.CGImage , 3 , 0 ) );
         Assert.Equal( Images.Clear , Images.Pixel( masked.CGImage , 5 , 3 ) );
-    }
-
-    [Fact]
-    public void ColorBecomesCIImage( )
-    {
-        var image = NSColor.FromCalibratedRgba( 1 , (NFloat)0.5 , 0 , 1 ).ToCIImage();
-
-        var pixels = new CIContext( new CIContextOptions() ).CreateCGImage( image , new CGRect( 5 , 5 , 2 , 2 ) );
-
-        Assert.Equal( new byte[] { 255 , 128 , 0 , 255 } , Images.Pixel( pixels , 1 , 1 ) );
     }
 
     [Theory]

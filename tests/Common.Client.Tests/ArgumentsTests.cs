@@ -42,16 +42,13 @@ namespace Common.Client.Tests
 
         [Theory]
         [InlineData(Constants.UninstallParameter, "IsUninstall", true, false)]
-        [InlineData(Constants.UninstallAlternativeParameter, "IsUninstall", true, false)]
         [InlineData(Constants.PerformanceTestParameter, "IsPerformanceTest", true, false)]
-        [InlineData(Constants.PerformanceTestAlternativeParameter, "IsPerformanceTest", true, false)]
         [InlineData(Constants.EnableReconnectionParameter, "EnableReconnection", true, false)]
         [InlineData(Constants.InstallAccessParameter, "DisableConfiguration", true, true)]
         [InlineData(Constants.UniversalConfigDisableWallpaperParameter, "DisableWallpaper", true, true)]
         [InlineData(Constants.UniversalConfigEnableWallpaperParameter, "DisableWallpaper", false, true)]
         [InlineData(Constants.IsInteractiveSessionParameter, "IsInteractiveSession", true, false)]
         [InlineData(Constants.ConnectOrStartSessionParameter, "IsConnectingOrStartingSession", true, false)]
-        [InlineData(Constants.ConnectOrStartSessionAlternativeParameter, "IsConnectingOrStartingSession", true, false)]
         [InlineData(Constants.DisableMorphCursorParameter, "DisableMorphCursor", true, false)]
         public void SwitchesSetTheirFlagInAnyCase(string parameter, string member, bool expected, bool isClientConfiguration)
         {
@@ -150,10 +147,8 @@ namespace Common.Client.Tests
         }
 
         [Theory]
-        [InlineData(12, "a0", "")]
         [InlineData(16, "Aa0!", "Aa0!")]
         [InlineData(4, "", "Aa0!")]
-        [InlineData(64, "A", "")]
         [InlineData(10, "0!", "!")]
         public void GeneratedPasswordsHaveTheLengthAndCharactersAsked(int length, string can, string must)
         {

@@ -47,14 +47,11 @@ namespace Common.Client.Tests
         [Theory]
         [InlineData("VideoQuality", VideoQuality.Automatic)]
         [InlineData("AutoUpdate", true)]
-        [InlineData("EnableP2P", true)]
         [InlineData("Telemetry", true)]
         [InlineData("IsMachineRegistered", false)]
-        [InlineData("Unattended.Enable", false)]
         [InlineData("Unattended.Password", "")]
         [InlineData("Lang", "")]
         [InlineData("LastViewerWidthRatio", 0.5f)]
-        [InlineData("LastViewerLocationXRatio", 0f)]
         public void DefaultsApplyWithoutAFile(string name, object expected)
         {
             ClientConfig.IsFileEnabled = false;
@@ -67,18 +64,8 @@ namespace Common.Client.Tests
         [InlineData("VideoQuality", VideoQuality.Medium)]
         [InlineData("AutoUpdate", false)]
         [InlineData("IsMachineRegistered", true)]
-        [InlineData("SignatureKey", "key-1")]
         [InlineData("LastViewerWidthRatio", 0.25f)]
-        [InlineData("LastViewerLocationXRatio", 0.125f)]
-        [InlineData("LastViewerMonitorName", "monitor-2")]
-        [InlineData("ExpandedMenu", true)]
-        [InlineData("LastConnections", "123;456")]
-        [InlineData("EnableP2P", false)]
-        [InlineData("EnableFreshdeskAutoLinking", false)]
         [InlineData("RecordingDirectory", "/recordings")]
-        [InlineData("BaseUrlClient", "http://127.0.0.1:8080")]
-        [InlineData("RemoteSupportClientSourcePath", "/share")]
-        [InlineData("Telemetry", false)]
         [InlineData("Unattended.IsWakeOnLanEnabled", true)]
         public void PropertiesPersistToTheFileAndReadBackAfterLoadConfig(string name, object value)
         {

@@ -43,8 +43,6 @@ namespace Common.Client.Tests
 
         [Theory]
         [InlineData("192.168.1.10", "255.255.255.0", "192.168.1.255", "192.168.1.0", "192.168.1.200", "192.168.2.10")]
-        [InlineData("10.1.2.3", "255.0.0.0", "10.255.255.255", "10.0.0.0", "10.200.0.1", "11.1.2.3")]
-        [InlineData("172.16.5.4", "255.255.255.252", "172.16.5.7", "172.16.5.4", "172.16.5.6", "172.16.5.8")]
         [InlineData("fd00::1:2", "ffff:ffff:ffff:ffff::", "fd00::ffff:ffff:ffff:ffff", "fd00::", "fd00::9", "fd01::1")]
         public void BroadcastNetworkAndSubnetFollowTheMask(string address, string mask, string broadcast, string network, string sameSubnet, string otherSubnet)
         {

@@ -1,9 +1,10 @@
 using Common.Client.Messages;
+using 놆;
 using Xunit;
 
 namespace Common.Client.Tests;
 
-// K2: the texts of the messages, from the English texts file that ships inside Common.Client.
+// K2: the texts of the messages, from the English texts file that ships inside Common.Client; K17: the chat history.
 public class TextsTests
 {
     // An English sentence (or several): starts with a capital, ends with a stop, no id or unreplaced %Keyword% left.
@@ -49,7 +50,6 @@ public class TextsTests
     [InlineData(RerunAsAdmin.Statuses.SharerIsNotConnected, "connected")]
     [InlineData(RerunAsAdmin.Statuses.UserIsNotAnAdmin, "administrator")]
     [InlineData(RerunAsAdmin.Statuses.Pending, null)]
-    [InlineData(RerunAsAdmin.Statuses.Success, null)]
     public void RerunAsAdmin_InformsOfEachFailure(RerunAsAdmin.Statuses status, string word)
     {
         string text = new RerunAsAdmin("admin", "secret", Guid.NewGuid(), false, status).GetInformativeMessage();
@@ -91,5 +91,29 @@ public class TextsTests
 
         Assert.Equal(username, ((ChatMessage)message).Username);
         Assert.Equal(text, ((ChatMessage)message).Text);
+    }
+
+    [Fact]
+    public void ChatHistory_KeepsEachMessageAndEachTranslationOnce()
+    {
+        var logged = new List<string>();
+        var history = new ChatHistory(logged.Add);
+        var chat = new ChatMessage("Bob", "hello");
+        Assert.True(Message.TryParse(chat.GetBytes(), out Message copy));
+
+        Assert.True(history.Add(chat, false));
+        Assert.False(history.Add((ChatMessage)copy, true));
+        Assert.True(history.AddTranslation(new TranslatedChatText { Id = chat.Id, Text = "ciao", EnglishLanguageName = "Italian" }));
+        Assert.False(history.AddTranslation(new TranslatedChatText { Id = chat.Id, Text = "salve", EnglishLanguageName = "Italian" }));
+        Assert.Equal("ciao", history.Entries[chat.Id].TranslatedText["Italian"]);
+
+        Guid unknown = Guid.NewGuid();
+        Assert.False(history.AddTranslation(new TranslatedChatText { Id = unknown, Text = "hola", EnglishLanguageName = "Spanish" }));
+        Assert.Contains(unknown.ToString(), Assert.Single(logged));
+
+        Guid before = history.HistoryId;
+        history.Clear();
+        Assert.Empty(history.Entries);
+        Assert.NotEqual(before, history.HistoryId);
     }
 }

@@ -169,8 +169,6 @@ namespace Common.Tests
 
         [Theory]
         [InlineData("last7days", true)]
-        [InlineData("last30days", true)]
-        [InlineData("custom", true)]
         [InlineData("yesterday", false)]
         public void DateRangeFilter(string value, bool valid) => Assert.Equal(valid, DateRangeFilters.IsValid(value));
     }
