@@ -196,6 +196,11 @@ namespace Common.Client.Tests
 
             Assert.Equal(data, Encryption.SessionCipher.Decrypt(encrypted, encrypted.Length, Encryption.SessionCipher.GetSessionPassword()));
             Assert.NotEqual(data, Encryption.SessionCipher.Decrypt(encrypted, encrypted.Length, "another password"));
+            Assert.Equal(data, Encryption.SessionCipher.Decrypt(encrypted.Concat(new byte[16]).ToArray(), encrypted.Length, Encryption.SessionCipher.GetSessionPassword()));
+
+            // two threads decrypting at once, each with its own password
+            Parallel.For(0, 20000, i => Assert.True((i % 2 == 0) == (Encryption.SessionCipher.Decrypt(encrypted, encrypted.Length,
+                i % 2 == 0 ? Encryption.SessionCipher.GetSessionPassword() : "another password")?.SequenceEqual(data) == true)));
         }
 
         [Fact]

@@ -87,6 +87,19 @@ namespace Common.Client.Tests
 
             Assert.False(ConfigReader.ReadIniConfig("[Main\nthis line is no key\n", out string malformed));
             Assert.NotEqual(string.Empty, malformed);
+
+            // a working directory that nobody may write to, such as an install folder
+            string workingDirectory = Directory.GetCurrentDirectory();
+            Directory.SetCurrentDirectory("/proc");
+            try
+            {
+                Assert.True(ConfigReader.ReadIniConfig("[Main]\nHost = 1\n", out result));
+                Assert.Single(new SessionConfig("[Main]\nHost = 1\n").SectionConfigs);
+            }
+            finally
+            {
+                Directory.SetCurrentDirectory(workingDirectory);
+            }
         }
 
         [Theory]
@@ -106,13 +119,14 @@ namespace Common.Client.Tests
         [Fact]
         public void SessionConfigResolvesItsSectionsAndMeasuresKeys()
         {
-            var config = new SessionConfig("[Sharer]\nName = {Environment|CR_VAR}\nLongestKey = {FileLine|lines.txt|3}\n[Other]\nA = 1\n",
+            var config = new SessionConfig("[Sharer]\nName = {Environment|CR_VAR}\nLongestKey = {FileLine|lines.txt|3}\n[Other]\nA = 1\n[Empty]\n",
                 new ClientContext { BaseDirectory = folder });
 
-            Assert.Equal(new[] { "Sharer", "Other" }, config.SectionConfigs.Select(s => s.Name));
+            Assert.Equal(new[] { "Sharer", "Other", "Empty" }, config.SectionConfigs.Select(s => s.Name));
             Assert.Equal(new[] { "Name=from-env", "LongestKey=third" }, config.SectionConfigs[0].SharerInfoSectionParam.Select(p => p.Key + "=" + p.Value));
             Assert.Equal(10, config.SectionConfigs[0].GetMaxKeyLength());
             Assert.Equal(1, config.SectionConfigs[1].GetMaxKeyLength());
+            Assert.Equal(0, config.SectionConfigs[2].GetMaxKeyLength());
             Assert.Null(new SessionConfig("").SectionConfigs);
         }
     }

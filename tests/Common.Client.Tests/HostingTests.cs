@@ -1,5 +1,7 @@
 using System.Collections.Concurrent;
 using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
 using Client.Networking;
 using Common.Client;
 using Common.Client.Messages;
@@ -20,9 +22,14 @@ public class HostingTests
         public readonly Hosting Hosting;
         public readonly PeerInfo Info;
 
-        public Side()
+        public Side(bool eventHandlerFailsOnce = false)
         {
-            Hosting = new Hosting(_ => { }, Received.Add, Events.Add);
+            Hosting = new Hosting(_ => { }, Received.Add, change =>
+            {
+                Events.Add(change);
+                if (eventHandlerFailsOnce && !(eventHandlerFailsOnce = false))
+                    throw new InvalidOperationException("the caller's handler failed");
+            });
             Assert.True(Hosting.IsConnectionReady);
             Info = Hosting.MyPeerInfo;
             Info.ClientId = Guid.NewGuid(); // the id the relay would assign
@@ -70,6 +77,76 @@ public class HostingTests
         Assert.Equal(DirectConnectionStatusChangeReason.ValidRequest, goodbye.Reason);
         Assert.Equal(alice.Info.ClientId, goodbye.PeerInfo.ClientId);
         Assert.False(bob.Hosting.SendMessage(chat));
+    }
+
+    private static void Connect(Side alice, Side bob)
+    {
+        alice.Hosting.RespondToConnectionRequest(bob.Info);
+        bob.Hosting.RespondToConnectionRequest(alice.Info);
+        Assert.Equal(DirectConnectionStatus.Connected, alice.NextEvent().ConnectionStatus);
+        Assert.Equal(DirectConnectionStatus.Connected, bob.NextEvent().ConnectionStatus);
+    }
+
+    private static object Field(Hosting hosting, string name)
+        => typeof(Hosting).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(hosting);
+
+    [Fact]
+    public void PacketsAreStillHandledAfterTheHandlingOfOneFails()
+    {
+        using var alice = new Side(eventHandlerFailsOnce: true);
+        using var bob = new Side();
+        Connect(alice, bob);
+
+        Assert.True(bob.Hosting.SendMessage(new ChatMessage("Bob", "still there?")));
+        Assert.True(alice.Received.TryTake(out Message received, Timeout), "no message");
+        Assert.Equal("still there?", Assert.IsType<ChatMessage>(received).Text);
+    }
+
+    [Fact]
+    public void AMissingFragmentIsSentAgainWhenTwoCachedFragmentsShareItsHashCode()
+    {
+        using var alice = new Side();
+        using var bob = new Side();
+        Connect(alice, bob);
+        var chat = new ChatMessage("Alice", "sent again");
+        var fragment = chat.SplitIntoFragments().Single();
+        var sameHashCode = new MessageFragment(fragment.MessageId + (1L << 16), 0, 1, new byte[1]);
+        Assert.Equal(fragment.GetHashCode(), sameHashCode.GetHashCode());
+        var recentMessages = (ConcurrentQueue<MessageFragment>)Field(alice.Hosting, "_recentMessages");
+        recentMessages.Enqueue(fragment);
+        recentMessages.Enqueue(sameHashCode);
+
+        // Bob asks Alice for the fragment
+        ((UdpClient)Field(bob.Hosting, "_udpClient")).Client.SendTo(new EncryptedMessage(new MessageQueryMessage(fragment.GetHashCode())).GetBytes(),
+            new IPEndPoint(alice.Info.LocalIpAddress, alice.Info.LocalPort));
+
+        Assert.True(bob.Received.TryTake(out Message received, Timeout), "no message");
+        Assert.Equal(chat.Text, Assert.IsType<ChatMessage>(received).Text);
+    }
+
+    [Fact]
+    public void APeerThatTimesOutAndReconnectsIsKeptEveryTime()
+    {
+        var peerTimeout = typeof(Hosting).GetField("_peerTimeout", BindingFlags.NonPublic | BindingFlags.Static);
+        object tenSeconds = peerTimeout.GetValue(null);
+        peerTimeout.SetValue(null, TimeSpan.FromSeconds(3)); // shorter than the 5 s between keep-alives
+        try
+        {
+            using var alice = new Side();
+            using var bob = new Side();
+            Connect(alice, bob);
+
+            // as many timeouts as there are reconnection tries
+            for (int timeout = 0; timeout < 3; timeout++)
+            {
+                Assert.Equal(DirectConnectionStatus.Reconnecting, alice.NextEvent().ConnectionStatus);
+                Assert.Equal(DirectConnectionStatus.Connected, alice.NextEvent().ConnectionStatus);
+            }
+        }
+        finally
+        {
+            peerTimeout.SetValue(null, tenSeconds);
+        }
     }
 
     [Theory]

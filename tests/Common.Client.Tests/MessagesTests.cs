@@ -41,6 +41,8 @@ public class MessagesTests
         { "screen frame request", new ScreenFrameRequest(long.MaxValue - 1) },
         { "send command", new SendCommand(CommandName.CtrlAltDel) },
         { "send command with key", new SendCommand(CommandName.Win, WindowsKeys.Tab, "a") },
+        { "send command with a key of two bytes", new SendCommand(CommandName.Win, WindowsKeys.Tab, "é") },
+        { "send command with an empty key", new SendCommand(CommandName.Win, WindowsKeys.Tab, "") },
         { "session selector request", new SessionSelector(SessionSelector.SessionSelectorEvent.Request, Id1) },
         { "session selector response", new SessionSelector(SessionSelector.SessionSelectorEvent.Response, Sessions, Id2) },
         { "file command", new TransferFilePacket(UploadAction.Send, 123456, 70000, "report é.pdf") },
@@ -79,6 +81,20 @@ public class MessagesTests
         Assert.True(encrypted.TryDecrypt(CryptoHelper.Instance.GetPublicKey(), out Message decrypted));
         Assert.Equal(Fields(chat), Fields(decrypted));
         Assert.False(encrypted.TryDecrypt("another key of another peer", out _));
+    }
+
+    [Fact]
+    public void SharerConnectionGivesItsLengthAndReadsAnOlderSendersMessage()
+    {
+        byte[] bytes = new SharerConnection("room-42", "Bob", 7, false, "bob", "fp-123", 3, "French").GetBytes();
+        Assert.Equal(bytes.Length, SharerConnection.GetMessageLength(bytes));
+
+        // an older sender's message ends right after the user id
+        byte[] older = bytes[..(bytes.Length - 2 - "French".Length - 16)];
+        Buffer.BlockCopy(BitConverter.GetBytes(older.Length), 0, older, 2, 4);
+        Assert.True(Message.TryParse(older, out Message parsed));
+        var sharer = Assert.IsType<SharerConnection>(parsed);
+        Assert.Equal((7, SharerConnection.DefaultEnglishLanguageName), (sharer.UserId, sharer.EnglishLanguageNameUsed));
     }
 
     [Fact]

@@ -26,7 +26,7 @@ namespace Common.Client.Tests
         [Theory]
         [InlineData(5, VideoQuality.High)] // spread of 72, 115 and 159 ms: one, two and three steps
         [InlineData(8, VideoQuality.Medium)]
-        [InlineData(11, VideoQuality.VeryLow)]
+        [InlineData(11, VideoQuality.Low)]
         public void ScatteredRisingRoundTripsLowerTheQualityBySpread(int msPerSample, VideoQuality expected)
         {
             var manager = new VideoQualityManager();

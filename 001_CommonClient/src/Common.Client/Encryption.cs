@@ -112,9 +112,9 @@ namespace Common.Client
 					}
 					aes_decrypt.Key = key;
 					aes_decrypt.IV = iv;
-					using (ICryptoTransform decryptor = aes_decrypt.CreateDecryptor(aes_decrypt.Key, aes_decrypt.IV))
+					using (ICryptoTransform decryptor = aes_decrypt.CreateDecryptor(key, iv))
 					{
-						using (MemoryStream input = new MemoryStream(data))
+						using (MemoryStream input = new MemoryStream(data, 0, length))
 						{
 							using (CryptoStream cryptoStream = new CryptoStream(input, decryptor, CryptoStreamMode.Read))
 							{

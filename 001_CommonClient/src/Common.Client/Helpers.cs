@@ -158,6 +158,7 @@ namespace Common.Client
 						{
 							Log.Info(Blackbox.pauseAnimation());
 
+							response.Dispose();
 							response = await Http.SendAsync(CreateRequest(method, url, body));
 						}
 						else

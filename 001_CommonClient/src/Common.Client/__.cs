@@ -33,9 +33,13 @@ namespace Common.Client
 					}
 					return VideoQuality.Medium;
 				case VideoQuality.VeryHigh:
-					if (steps > 2)
+					if (steps > 3)
 					{
 						return VideoQuality.VeryLow;
+					}
+					if (steps > 2)
+					{
+						return VideoQuality.Low;
 					}
 					if (steps > 1)
 					{

@@ -45,7 +45,7 @@ namespace Common.Client
 		public static string ComputeHmac(string message, string key)
 		{
 			byte[] data = System.Text.Encoding.UTF8.GetBytes(message);
-			System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(System.Text.Encoding.UTF8.GetBytes(key));
+			using System.Security.Cryptography.HMACSHA256 hmac = new System.Security.Cryptography.HMACSHA256(System.Text.Encoding.UTF8.GetBytes(key));
 			byte[] hash = hmac.ComputeHash(data);
 			return System.Convert.ToBase64String(hash);
 		}

@@ -26,8 +26,9 @@ namespace Common.Client.Messages
         {
             /// messageLength = 7 (fixed)
             int messageLength = 7;
+            byte[] input = Encoding.UTF8.GetBytes(Input ?? string.Empty);
             if (Key.HasValue)
-                messageLength += 5;
+                messageLength += 4 + input.Length;
             byte[] buffer = new byte[messageLength];
             buffer[1] = (byte)MessageType.SendCommand;
             Buffer.BlockCopy(BitConverter.GetBytes(messageLength), 0, buffer, 2, 4);
@@ -35,7 +36,7 @@ namespace Common.Client.Messages
             if (Key.HasValue) 
             {
                 Buffer.BlockCopy(BitConverter.GetBytes((int)Key.Value), 0, buffer, 7, 4);
-                Buffer.BlockCopy(Encoding.UTF8.GetBytes(Input), 0, buffer, 11, 1);
+                Buffer.BlockCopy(input, 0, buffer, 11, input.Length);
             }
             return buffer;
         }
@@ -45,7 +46,7 @@ namespace Common.Client.Messages
             if (data.Length > 7)
             {
                 WindowsKeys key = (WindowsKeys)BitConverter.ToInt32(data, 7);
-                string input = Encoding.UTF8.GetString(data, 11, 1);
+                string input = Encoding.UTF8.GetString(data, 11, data.Length - 11);
                 return new SendCommand(command, key, input);
             }
             return new SendCommand(command);

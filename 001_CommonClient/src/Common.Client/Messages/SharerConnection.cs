@@ -127,7 +127,7 @@ namespace Common.Client.Messages
             int messagePos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength;
             int userId = BitConverter.ToInt32(data, messagePos);
 			int detectedEnLanguageLengthPos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength + 4 + 2;
-			int detectedEnLanguageLength = (data[detectedEnLanguageLengthPos - 2] * 256) + data[detectedEnLanguageLengthPos - 1];
+			int detectedEnLanguageLength = data.Length >= detectedEnLanguageLengthPos ? (data[detectedEnLanguageLengthPos - 2] * 256) + data[detectedEnLanguageLengthPos - 1] : 0;
 			var detectedEnLanguage = lang.bl.뇋놃();
 			if (data.Length > detectedEnLanguageLengthPos)
 			{
@@ -148,7 +148,7 @@ namespace Common.Client.Messages
         }
         public static int GetMessageLength(byte[] data)
         {
-            return data[6];
+            return BitConverter.ToInt32(data, 2);
         }
     }
 }

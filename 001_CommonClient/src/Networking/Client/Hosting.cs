@@ -331,7 +331,7 @@ namespace Client.Networking
                         if (_connectedPeers.TryGetValue(inactivePeer, out Peer peer))
                         {
                             peer.ReConnectionTriesCount++;
-                            if (_connectedPeers[inactivePeer].ReConnectionTriesCount < 3)
+                            if (peer.ReConnectionTriesCount < 3)
                             {
                                 _infoLogginAction.Invoke($"Peer {inactivePeer} is inactive. Another direct connection request will be done. Attempt: {peer.ReConnectionTriesCount + 1}");
                                 peer.Status = PeerStatus.Connecting;
@@ -404,9 +404,9 @@ namespace Client.Networking
 
         private void ProcessUdpPackages()
         {
-            try
+            while (!_cancellationTokenSource.IsCancellationRequested)
             {
-                while (!_cancellationTokenSource.IsCancellationRequested)
+                try
                 {
                     KeyValuePair<IPEndPoint, byte[]> incomingPackage = _udpPackets.Take(_cancellationTokenSource.Token);
                     var messageSender = incomingPackage.Key;
@@ -458,6 +458,7 @@ namespace Client.Networking
                             if (PeerStatus.Connecting.Equals(respondingPeer.Status))
                             {
                                 respondingPeer.Status = PeerStatus.Connected;
+                                respondingPeer.ReConnectionTriesCount = 0;
                                 _directConnectionChangeEventAction?.Invoke(new DirectConnectionChangeEvent
                                 {
                                     PeerInfo = respondingPeer.Info,
@@ -487,9 +488,9 @@ namespace Client.Networking
                             break;
                         case MessageQueryMessage queryMessage:
                             _infoLogginAction.Invoke($"Client {client.Info.ClientId} is requesting data from Message ID = {queryMessage.FragmentHashCode}");
-                            var recentMessages = _recentMessages.ToDictionary(m => m.GetHashCode());
+                            var missingMessage = _recentMessages.FirstOrDefault(m => m.GetHashCode() == queryMessage.FragmentHashCode);
 
-                            if (recentMessages.TryGetValue(queryMessage.FragmentHashCode, out var missingMessage))
+                            if (missingMessage != null)
                             {
                                 _infoLogginAction.Invoke($"Missing message {queryMessage.FragmentHashCode} has been recovered for requesting peer {client.Info.ClientId}");
                                 _udpClient?.Client?.SendTo(new EncryptedMessage(missingMessage).GetBytes(), messageSender);
@@ -504,14 +505,14 @@ namespace Client.Networking
                             break;
                     }
                 }
-            }
-            catch (OperationCanceledException)
-            {
-                _infoLogginAction.Invoke($"Operation canceled.");
-            }
-            catch (Exception ex)
-            {
-                _infoLogginAction.Invoke($"Packet handler stopped because of a fatal exception: {ex.Message}.");
+                catch (OperationCanceledException)
+                {
+                    _infoLogginAction.Invoke($"Operation canceled.");
+                }
+                catch (Exception ex)
+                {
+                    _infoLogginAction.Invoke($"Packet could not be handled because of an exception: {ex.Message}.");
+                }
             }
         }
 
@@ -597,7 +598,16 @@ namespace Client.Networking
                 EndPoint endpoint = new IPEndPoint(IPAddress.Any, 0);
                 while (IsListening && !_cancellationTokenSource.IsCancellationRequested)
                 {
-                    int length = _udpClient.Client.ReceiveFrom(buffer, ref endpoint);
+                    int length;
+                    try
+                    {
+                        length = _udpClient.Client.ReceiveFrom(buffer, ref endpoint);
+                    }
+                    catch (SocketException ex) when (IsListening)
+                    {
+                        _infoLogginAction.Invoke($"Packet could not be received: {ex.Message}.");
+                        continue;
+                    }
                     byte[] incomingData = new byte[length];
                     Buffer.BlockCopy(buffer, 0, incomingData, 0, length);
                     IPEndPoint packageSenderEndpoint = (IPEndPoint)endpoint;
@@ -611,6 +621,7 @@ namespace Client.Networking
             }
             catch (Exception ex)
             {
+                IsListening = false;
                 _infoLogginAction.Invoke($"Listener stopped because of a fatal exception: {ex.Message}.");
             }
         }

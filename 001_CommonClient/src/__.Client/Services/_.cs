@@ -554,8 +554,8 @@ namespace 놆
         {
             get
             {
-                return (VideoQuality)Enum.Parse(typeof(VideoQuality),
-                    data[bl.녳놆()][bl.녳뇚()]);
+                return Enum.TryParse(data[bl.녳놆()][bl.녳뇚()], out VideoQuality quality)
+                    ? quality : VideoQuality.Automatic;
             }
             set
             {

@@ -16,6 +16,7 @@ namespace 놆
             this.Name = other.Name;
             this.ParentId = other.ParentId;
             this.UserId = other.UserId;
+            this.SubscriptionId = other.SubscriptionId;
         }
     }
 }

@@ -35,6 +35,8 @@ namespace 놆
             this.FolderId = other.FolderId;
             this.RemoteSupportId = other.RemoteSupportId;
             this.SuffixId = other.SuffixId;
+            this.ComputerId = other.ComputerId;
+            this.Visibility = other.Visibility;
             this.IsConnected = other.IsConnected;
             this.UserId = other.UserId;
             this.IsUnattendedEnabled = other.IsUnattendedEnabled;

@@ -51,6 +51,7 @@ namespace Common.Client.Config
             catch (Exception other)
             {
                 Log.Error(MethodInfo.GetCurrentMethod().DeclaringType, other);
+                isAllResolved = false;
             }
 
             return isAllResolved;
@@ -98,10 +99,10 @@ namespace Common.Client.Config
                 return false;
             }
 
-            string tempPath = Path.GetRandomFileName();
+            string tempPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
             try
             {
-                System.IO.File.WriteAllText(tempPath, data, Encoding.Unicode);
+                System.IO.File.WriteAllText(tempPath, processedData, Encoding.Unicode);
                 FileIniDataParser parser = new FileIniDataParser();
                 IniData parsedData = parser.ReadFile(tempPath, Encoding.Unicode);
                 return true;

@@ -15,7 +15,7 @@ namespace Common.Client.Config
 
         public int GetMaxKeyLength()
         {
-            return SharerInfoSectionParam.Select(param => param.Key.Length).Max();
+            return SharerInfoSectionParam.Select(param => param.Key.Length).DefaultIfEmpty(0).Max();
         }
     }
 }

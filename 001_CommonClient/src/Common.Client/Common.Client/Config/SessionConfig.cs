@@ -15,7 +15,7 @@ namespace Common.Client.Config
 
         public List<SectionConfig> SectionConfigs;
 
-        public string tempPath = Path.GetRandomFileName();
+        public string tempPath = Path.Combine(Path.GetTempPath(), Path.GetRandomFileName());
 
         public SessionConfig(string data, ClientContext clientContext = null)
         {

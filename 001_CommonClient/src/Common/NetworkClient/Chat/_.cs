@@ -30,12 +30,12 @@ namespace 놆
         /// </summary>
         public bool AddTranslation(TranslatedChatText source)
         {
-            if (!Entries.ContainsKey(source.Id))
+            if (!Entries.TryGetValue(source.Id, out ChatEntry entry))
             {
                 logAction?.Invoke(string.Format(bl.녳놰(), source.Text, source.Id));
                 return false;
             }
-            return Entries[source.Id].TranslatedText.TryAdd(source.EnglishLanguageName, source.Text);
+            return entry.TranslatedText.TryAdd(source.EnglishLanguageName, source.Text);
         }
 
         public void Clear()
