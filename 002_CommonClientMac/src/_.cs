@@ -88,7 +88,7 @@ namespace Common.Client.Mac
 	        }
 	        catch (Exception exception)
 	        {
-	            Console.WriteLine("Problem while encoding screen: ", exception);
+	            Console.WriteLine("Problem while encoding screen: {0}", exception);
 	            return null;
 	        }
 	    }
@@ -230,7 +230,7 @@ namespace Common.Client.Mac
 	    public override String GetRecordingFilePath(ConnectionSettings.ConnectionRole role, String fileName, Boolean overwrite = false)
 	    {
 	        var filePath = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.DesktopDirectory), fileName);
-	        if (filePath.EndsWith(".mkv"))
+	        if (overwrite && filePath.EndsWith(".mkv"))
 	        {
 	            return filePath;
 	        }
@@ -275,13 +275,13 @@ namespace Common.Client.Mac
 	        }
 
 	        var fileList = string.Join("\n",
-	            files.Select(file => "file file:" + Path.GetDirectoryName(file) + "/" + Path.GetFileName(file) + "/concat.txt"));
+	            files.Select(file => "file file:" + Path.GetDirectoryName(file) + "/" + Path.GetFileName(file) + (Directory.Exists(file) ? "/concat.txt" : "")));
 
 	        var arguments = "-loglevel quiet -f concat -safe 0 -protocol_whitelist file,pipe -i - " + QuoteArgument(destination);
 
 	        try
 	        {
-	            var process = new System.Diagnostics.Process
+	            using var process = new System.Diagnostics.Process
 	            {
 	                StartInfo = new System.Diagnostics.ProcessStartInfo
 	                {
@@ -332,7 +332,7 @@ namespace Common.Client.Mac
 
 	        try
 	        {
-	            var process = new System.Diagnostics.Process
+	            using var process = new System.Diagnostics.Process
 	            {
 	                StartInfo = new System.Diagnostics.ProcessStartInfo
 	                {
@@ -383,7 +383,7 @@ namespace Common.Client.Mac
 
 	        try
 	        {
-	            var process = new System.Diagnostics.Process
+	            using var process = new System.Diagnostics.Process
 	            {
 	                StartInfo = new System.Diagnostics.ProcessStartInfo
 	                {
@@ -577,7 +577,7 @@ namespace Common.Client.Mac
 	            }
 	            catch (Exception e)
 	            {
-	                Console.WriteLine("Problem while writing file", e);
+	                Console.WriteLine("Problem while writing file: {0}", e);
 	            }
 	            finally
 	            {

@@ -144,7 +144,8 @@ public class RecordingFilesTests : IDisposable
             File.WriteAllText( Path.Combine( desktop , name + " (1).webm" ) , "" );
             Assert.Equal( Path.Combine( desktop , name + " (2).webm" ) , _manager.GetRecordingFilePath( role , name + ".webm" ) );
             File.WriteAllText( Path.Combine( desktop , name + ".mkv" ) , "" );
-            Assert.Equal( Path.Combine( desktop , name + ".mkv" ) , _manager.GetRecordingFilePath( role , name + ".mkv" ) );
+            Assert.Equal( Path.Combine( desktop , name + " (1).mkv" ) , _manager.GetRecordingFilePath( role , name + ".mkv" ) );
+            Assert.Equal( Path.Combine( desktop , name + ".mkv" ) , _manager.GetRecordingFilePath( role , name + ".mkv" , overwrite: true ) );
         }
         finally
         {
@@ -162,6 +163,10 @@ public class RecordingFilesTests : IDisposable
         Assert.True( _manager.CombineFiles( new List< string > { first.Folder , second.Folder } , out var combined ) );
         Assert.Equal( first.Frames + second.Frames , Recordings.Probe( combined ).Frames );
         File.Delete( combined );
+
+        Assert.True( _manager.CombineFiles( new List< string > { first.Files[ 0 ] , second.Files[ 0 ] } , out var files ) );
+        Assert.Equal( first.Frames + Recordings.Probe( second.Files[ 0 ] ).Frames , Recordings.Probe( files ).Frames );
+        File.Delete( files );
 
         Assert.True( _manager.CombineFolder( second.Folder , out var joined ) );
         Assert.Equal( Path.Combine( Path.GetTempPath() , "second.mkv" ) , joined );

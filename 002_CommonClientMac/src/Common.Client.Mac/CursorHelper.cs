@@ -192,7 +192,7 @@ namespace Common.Client.Mac
 				var screenBufferRect = new CGRect( 0 , 0 , screenBuffer.CGImage.Width , screenBuffer.CGImage.Height );
 
 				var bitsPerComponent = screenBuffer.CGImage.BitsPerComponent;
-				var bytesPerPixel = screenBuffer.CGImage.BitsPerPixel / bitsPerComponent;
+				var bytesPerPixel = screenBuffer.CGImage.BitsPerPixel / 8;
 				var bytesPerRow = screenBuffer.CGImage.Width * bytesPerPixel;
 
 				using( var context = new CGBitmapContext( IntPtr.Zero , screenBuffer.CGImage.Width , screenBuffer.CGImage.Height ,

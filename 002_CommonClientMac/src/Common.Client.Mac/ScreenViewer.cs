@@ -177,7 +177,7 @@ namespace Common.Client.Mac
 									delegate( object state )
 							{
 								var recordedFrameId = (long) state;
-								var currentScreenCopy = CurrentOriginalImage.Copy() as NSImage;
+								var currentScreenCopy = decodedImage.Copy() as NSImage;
 								if( currentScreenCopy != null )
 								{
 									SessionRecorder.Recorder.AddImage( recordedFrameId,
