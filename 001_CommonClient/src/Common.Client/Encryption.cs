@@ -110,8 +110,6 @@ namespace Common.Client
 						key = new Rfc2898DeriveBytes(password, salt).GetBytes(keySize / 8);
 						keyCache.TryAdd(password, key);
 					}
-					aes_decrypt.Key = key;
-					aes_decrypt.IV = iv;
 					using (ICryptoTransform decryptor = aes_decrypt.CreateDecryptor(key, iv))
 					{
 						using (MemoryStream input = new MemoryStream(data, 0, length))
