@@ -8,7 +8,7 @@ global using Packet = Common.Client.Message;
 global using TransferFilePacketResponse = Common.Models.Command.FilePartResponse;
 
 // server API, settings, configuration and video
-global using Devices = 놆.UserComputer;
-global using 놖 = 놆.ClientConfig;
+global using Devices = SupremoCS.Common.UserComputer;
+global using 놖 = SupremoCS.Common.ClientConfig;
 global using 놣 = Common.DateTimeProvider;
 global using NetworkTime = Common.DateTimeProvider;

@@ -1,4 +1,4 @@
 // Joins of the obfuscated references to the classes that hold them.
 global using 놗 = Common.Types.IIdentifiable;
-global using 놲 = 놆.Folder;
-global using 놠 = 놆.CustomizationInfo;
+global using 놲 = SupremoCS.Common.Folder;
+global using 놠 = SupremoCS.Common.CustomizationInfo;

@@ -19,7 +19,7 @@ using System.Threading.Tasks;
 using Common.Types;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
-using 놆;
+using SupremoCS.Common;
 
 namespace Stubs
 {

@@ -1,7 +1,7 @@
 using System.Runtime.CompilerServices;
 using Common.Client;
 using Common.Streaming;
-using 놆;
+using SupremoCS.Common;
 using Xunit;
 
 namespace Common.Client.Tests

@@ -6,7 +6,7 @@ using Common.Client;
 using Common.Types;
 using Stubs;
 using Xunit;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Client.Tests
 {

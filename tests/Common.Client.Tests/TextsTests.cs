@@ -1,5 +1,5 @@
 using Common.Client.Messages;
-using 놆;
+using SupremoCS.Common;
 using Xunit;
 
 namespace Common.Client.Tests;

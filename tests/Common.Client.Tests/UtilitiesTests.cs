@@ -84,7 +84,7 @@ public class UtilitiesTests
     [InlineData("", false)]
     public void ServiceUri_TryParseAcceptsTheProductSchemeOnly(string value, bool valid)
     {
-        Assert.Equal(valid, 놆.ServiceUri.TryParse(value, out Uri uri));
+        Assert.Equal(valid, SupremoCS.Common.ServiceUri.TryParse(value, out Uri uri));
         Assert.Equal(valid, uri?.Scheme == "supremo");
     }
 

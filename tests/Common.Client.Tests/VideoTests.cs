@@ -1,6 +1,6 @@
 using Common.Client.VideoPerformance;
 using Common.Streaming;
-using 놆;
+using SupremoCS.Common;
 using Xunit;
 
 namespace Common.Client.Tests

@@ -9,7 +9,7 @@ using Common;
 using Common.Types;
 using Newtonsoft.Json.Linq;
 using Xunit;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Tests
 {

@@ -5,7 +5,7 @@ namespace Common.Client
 {
 	internal static class ChangeUserInfoResultHandler
 	{
-		public static void Handle(놆.SystemDialog dialogs, ServerClient.ChangeUserInfoResult result, string target, Action onConfirmed)
+		public static void Handle(SupremoCS.Common.SystemDialog dialogs, ServerClient.ChangeUserInfoResult result, string target, Action onConfirmed)
 		{
 			if (result != 0)
 			{

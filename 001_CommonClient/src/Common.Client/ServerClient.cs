@@ -18,7 +18,7 @@ using Common;
 using Common.Api.Authentication;
 using Common.Api.Models;
 using Common.Models;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Client
 {

@@ -1,4 +1,4 @@
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Client
 {

@@ -8,7 +8,7 @@ namespace Common.Client
 {
 	/// <summary>
 	/// The texts shown to the user: read from the texts files embedded in Common.Client (Texts/&lt;language&gt;.ini),
-	/// in the language of <see cref="놆.ClientConfig.Lang"/>, falling back on English.
+	/// in the language of <see cref="SupremoCS.Common.ClientConfig.Lang"/>, falling back on English.
 	/// </summary>
 	public static class TextManager
 	{
@@ -22,7 +22,7 @@ namespace Common.Client
 		/// </summary>
 		public static string Get(string section, string key)
 		{
-			return Find(놆.ClientConfig.Lang, section, key) ?? Find(DefaultLanguage, section, key) ?? key;
+			return Find(SupremoCS.Common.ClientConfig.Lang, section, key) ?? Find(DefaultLanguage, section, key) ?? key;
 		}
 
 		private static string Find(string language, string section, string key)

@@ -1,7 +1,7 @@
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common
 {

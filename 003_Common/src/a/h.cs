@@ -8,9 +8,9 @@ namespace a
     internal static class h
     {
         internal static string 놆() => "";
-        internal static string 녳() => global::놆.DateRangeFilters.last7days;
-        internal static string 뇚() => global::놆.DateRangeFilters.last30days;
-        internal static string 놙() => global::놆.DateRangeFilters.custom;
+        internal static string 녳() => global::SupremoCS.Common.DateRangeFilters.last7days;
+        internal static string 뇚() => global::SupremoCS.Common.DateRangeFilters.last30days;
+        internal static string 놙() => global::SupremoCS.Common.DateRangeFilters.custom;
         internal static string 뇥놎() => "x2";
         internal static string 뇥놞() => "-";
         internal static string 뇥뇞() => "{0}.cache";

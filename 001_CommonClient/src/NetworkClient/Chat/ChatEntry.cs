@@ -1,7 +1,7 @@
 using System.Collections.Concurrent;
 using Common.Client.Messages;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class ChatEntry
     {

@@ -1,6 +1,6 @@
 using System;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     /// <summary>
     /// The text of a chat message (<see cref="Id"/>) translated into the language named <see cref="EnglishLanguageName"/>.

@@ -1,5 +1,5 @@
 using Common.Streaming;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Client.VideoPerformance
 {

@@ -6,7 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Common.Models;
 using Common.Streaming;
-using 놆;
+using SupremoCS.Common;
 
 namespace Common.Client.VideoPerformance
 {

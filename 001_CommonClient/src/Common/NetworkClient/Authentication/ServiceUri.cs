@@ -3,7 +3,7 @@ using Common.Client.OS;
 using log4net;
 using bl = a.bl;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class ServiceUri
     {

@@ -1,6 +1,6 @@
 using Common.Client.OS;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     /// <summary>
     /// Provides a system dialog intended to display information or asking a question

@@ -3,7 +3,7 @@ using System.Collections.Concurrent;
 using Common.Client.Messages;
 using bl = a.bl;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class ChatHistory
     {

@@ -2,7 +2,7 @@ using System;
 using Common.Streaming;
 using bl = a.bl;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public static class CaptureConfig
     {

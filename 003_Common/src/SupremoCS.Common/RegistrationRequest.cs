@@ -1,6 +1,6 @@
 using System;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class RegistrationRequest
     {

@@ -1,4 +1,4 @@
-namespace 놆
+namespace SupremoCS.Common
 {
     public class SessionComment
     {

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public static class DateRangeFilters
     {

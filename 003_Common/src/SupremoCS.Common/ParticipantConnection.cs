@@ -1,7 +1,7 @@
 using Newtonsoft.Json;
 using System;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class ParticipantConnection
     {

@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class MessageContent
     {

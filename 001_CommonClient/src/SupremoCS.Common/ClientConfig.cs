@@ -11,7 +11,7 @@ using Common.Providers;
 using Common.Streaming;
 using bl = a.bl;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public static class ClientConfig
     {

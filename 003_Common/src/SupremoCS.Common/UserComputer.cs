@@ -1,6 +1,6 @@
 using Newtonsoft.Json;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class UserComputer
     {

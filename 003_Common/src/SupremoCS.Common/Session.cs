@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 
-namespace 놆
+namespace SupremoCS.Common
 {
     public class Session : 놗
     {

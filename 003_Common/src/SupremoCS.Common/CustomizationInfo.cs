@@ -1,4 +1,4 @@
-namespace 놆
+namespace SupremoCS.Common
 {
     /// <summary>
     /// The customization info of a client, carried serialized by CustomizationInfoMessage.
