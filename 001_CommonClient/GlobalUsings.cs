@@ -9,6 +9,4 @@ global using TransferFilePacketResponse = Common.Models.Command.FilePartResponse
 
 // server API, settings, configuration and video
 global using Devices = SupremoCS.Common.UserComputer;
-global using 놖 = SupremoCS.Common.ClientConfig;
-global using 놣 = Common.DateTimeProvider;
 global using NetworkTime = Common.DateTimeProvider;

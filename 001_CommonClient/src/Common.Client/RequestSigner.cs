@@ -1,4 +1,5 @@
 using System;
+using SupremoCS.Common;
 
 namespace Common.Client
 {
@@ -12,8 +13,8 @@ namespace Common.Client
 		{
 			signature = string.Empty;
 			timestamp = string.Empty;
-			string key = 놖.SignatureKey;
-			Guid clientId = 놖.SignatureGuid;
+			string key = ClientConfig.SignatureKey;
+			Guid clientId = ClientConfig.SignatureGuid;
 			if (string.IsNullOrEmpty(path) || clientId.Equals(Guid.Empty) || string.IsNullOrEmpty(key))
 			{
 				return false;
@@ -34,7 +35,7 @@ namespace Common.Client
 
 		private static uint GetUnixTime(DateTime? time = null)
 		{
-			DateTime now = 놣.UtcNow;
+			DateTime now = DateTimeProvider.UtcNow;
 			if (time.HasValue)
 			{
 				now = time.Value;

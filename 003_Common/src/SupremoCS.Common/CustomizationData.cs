@@ -4,7 +4,7 @@ namespace SupremoCS.Common
 {
     public class CustomizationData
     {
-        public 놠 CustomizationInfo { get; set; }
+        public CustomizationInfo CustomizationInfo { get; set; }
         public string LogoContent { get; set; } = String.Empty;
         public string LogoExtension { get; set; } = String.Empty;
     }

@@ -1,6 +1,8 @@
+using Common.Types;
+
 namespace SupremoCS.Common
 {
-    public class Folder : 놗
+    public class Folder : IIdentifiable
     {
         public int Id { get; set; }
         public string Name { get; set; } = string.Empty;

@@ -1,9 +1,10 @@
 using System;
 using System.Collections.Generic;
+using Common.Types;
 
 namespace SupremoCS.Common
 {
-    public class Session : 놗
+    public class Session : IIdentifiable
     {
         public int Id { get; set; }
         public int SuffixId { get; set; }

@@ -5,6 +5,6 @@ namespace SupremoCS.Common
     public class UserComputerList
     {
         public IEnumerable<UserComputer> UserComputers { get; set; }
-        public IEnumerable<놲> UserComputerFolders { get; set; }
+        public IEnumerable<Folder> UserComputerFolders { get; set; }
     }
 }
