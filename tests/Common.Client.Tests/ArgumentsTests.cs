@@ -117,14 +117,14 @@ namespace Common.Client.Tests
         [Fact]
         public void RelayHostComesFromItsEnvironmentVariableWhenSet()
         {
-            Environment.SetEnvironmentVariable(ReleaseInfo.brilavikServerEnvVariable, "127.0.0.1");
+            Environment.SetEnvironmentVariable(ReleaseInfo.RelayServerEnvVariable, "127.0.0.1");
             try
             {
                 Assert.Equal("127.0.0.1", new ConnectionInfo().RelayHostname);
             }
             finally
             {
-                Environment.SetEnvironmentVariable(ReleaseInfo.brilavikServerEnvVariable, null);
+                Environment.SetEnvironmentVariable(ReleaseInfo.RelayServerEnvVariable, null);
             }
 
             var info = new ConnectionInfo();

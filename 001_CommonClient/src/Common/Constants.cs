@@ -34,7 +34,7 @@ namespace Common
         public const string DisableMorphCursorParameter = "--disable-morph-cursor";
 
         /// <summary>
-        /// The relay used when the environment variable <see cref="ReleaseInfo.brilavikServerEnvVariable"/> names none.
+        /// The relay used when the environment variable <see cref="ReleaseInfo.RelayServerEnvVariable"/> names none.
         /// </summary>
         public const string DefaultPublicRelayAddress = "relay.supremo.example";
 

@@ -5,6 +5,6 @@ namespace Common
         /// <summary>
         /// Name of the environment variable that overrides the relay host.
         /// </summary>
-        public const string brilavikServerEnvVariable = "SUPREMO_RELAY_SERVER";
+        public const string RelayServerEnvVariable = "SUPREMO_RELAY_SERVER";
     }
 }

@@ -83,14 +83,14 @@ namespace Common.Models
         public ConnectionInfo()
         {
             connectionRole = ConnectionRole.Undefined;
-            relayHostname = Environment.GetEnvironmentVariable(ReleaseInfo.brilavikServerEnvVariable);
+            relayHostname = Environment.GetEnvironmentVariable(ReleaseInfo.RelayServerEnvVariable);
             if (string.IsNullOrEmpty(relayHostname))
             {
                 relayHostname = Constants.DefaultPublicRelayAddress;
             }
             else
             {
-                relayHostname = Environment.GetEnvironmentVariable(ReleaseInfo.brilavikServerEnvVariable);
+                relayHostname = Environment.GetEnvironmentVariable(ReleaseInfo.RelayServerEnvVariable);
             }
 
             roomId = Constants.DefaultRoomId;
