@@ -70,7 +70,7 @@ internal static class Recordings
     }
 }
 
-/// <summary>M7 (MacVideoFileWriter) and M8 (MacVideoFileManager with ffmpeg at /Applications/ffmpeg).</summary>
+/// <summary>MacVideoFileWriter, and MacVideoFileManager with ffmpeg at /Applications/ffmpeg.</summary>
 public class RecordingFilesTests : IDisposable
 {
     private readonly string _folder = Path.Combine( Path.GetTempPath() , "recordings-" + Guid.NewGuid().ToString( "N" ) );

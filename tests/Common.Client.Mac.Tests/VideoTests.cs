@@ -7,7 +7,7 @@ namespace Common.Client.Mac.Tests;
 
 using File = System.IO.File;
 
-/// <summary>M6: VP8 encoding and decoding through the libvpxcpp replacement (stubs/libvpxcpp).</summary>
+/// <summary>VP8 encoding and decoding through the libvpxcpp replacement (stubs/libvpxcpp).</summary>
 public class VideoTests
 {
     private const int Width = 64, Height = 48;

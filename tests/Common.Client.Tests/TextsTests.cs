@@ -4,7 +4,7 @@ using Xunit;
 
 namespace Common.Client.Tests;
 
-// K2: the texts of the messages, from the English texts file that ships inside Common.Client; K17: the chat history.
+// The texts of the messages, from the English texts file that ships inside Common.Client, and the chat history.
 public class TextsTests
 {
     // An English sentence (or several): starts with a capital, ends with a stop, no id or unreplaced %Keyword% left.

@@ -11,7 +11,7 @@ using static Common.Client.Messages.SessionSelector;
 
 namespace Common.Client.Tests;
 
-// K16 small utilities, K18 service URIs, K19 analytics relay fields, K20 session list.
+// Small utilities, service URIs, analytics relay fields and the session list.
 public class UtilitiesTests
 {
     [Theory]
