@@ -10,17 +10,13 @@ namespace SupremoCS.Common
         public const string last30days = "last30days";
         public const string custom = "custom";
 
-        private static readonly List<string> list;
+        private static readonly List<string> filters;
 
-        public static bool IsValid(string value) => list.Contains(value);
+        public static bool IsValid(string value) => filters.Contains(value);
 
         static DateRangeFilters()
         {
-            List<string> temp = new List<string>();
-            temp.Add(a.h.녳());
-            temp.Add(a.h.뇚());
-            temp.Add(a.h.놙());
-            list = temp;
+            filters = new List<string> { a.h.녳(), a.h.뇚(), a.h.놙() };
         }
     }
 }
