@@ -18,12 +18,12 @@ namespace Common.Types
 
         private string _name = string.Empty;
 
-        public Menu(Menu op)
+        public Menu(Menu menu)
         {
-            Id = op.Id;
-            Name = op.Name;
-            ParentId = op.ParentId;
-            UserId = op.UserId;
+            Id = menu.Id;
+            Name = menu.Name;
+            ParentId = menu.ParentId;
+            UserId = menu.UserId;
         }
 
         public Menu()

@@ -45,23 +45,23 @@ namespace Common.Types
 
         private int _twoFAConnectLifespan = 96;
 
-        public Subscription(Subscription version)
+        public Subscription(Subscription subscription)
         {
-            if (version == null)
+            if (subscription == null)
             {
                 return;
             }
 
-            Id = version.Id;
-            Key = version.Key;
-            Expiration = version.Expiration;
-            Users = version.Users;
-            SharerInfoTemplate = version.SharerInfoTemplate;
-            Version = version.Version;
-            TwoFAEnabled = version.TwoFAEnabled;
-            TwoFAConnectLifespan = version.TwoFAConnectLifespan;
-            IsFreshdeskSet = version.IsFreshdeskSet;
-            ForceDetachment = version.ForceDetachment;
+            Id = subscription.Id;
+            Key = subscription.Key;
+            Expiration = subscription.Expiration;
+            Users = subscription.Users;
+            SharerInfoTemplate = subscription.SharerInfoTemplate;
+            Version = subscription.Version;
+            TwoFAEnabled = subscription.TwoFAEnabled;
+            TwoFAConnectLifespan = subscription.TwoFAConnectLifespan;
+            IsFreshdeskSet = subscription.IsFreshdeskSet;
+            ForceDetachment = subscription.ForceDetachment;
         }
 
         public Subscription()
@@ -70,18 +70,18 @@ namespace Common.Types
 
         public override bool Equals(object obj)
         {
-            Subscription version = obj as Subscription;
-            return version != null &&
-                   _id == version._id &&
-                   _key == version._key &&
-                   _expiration == version._expiration &&
-                   _users == version._users &&
-                   _sharerInfoTemplate == version._sharerInfoTemplate &&
-                   _version == version._version &&
-                   _twoFAEnabled == version._twoFAEnabled &&
-                   _twoFAConnectLifespan == version._twoFAConnectLifespan &&
-                   _isFreshdeskSet == version._isFreshdeskSet &&
-                   _forceDetachment == version._forceDetachment;
+            Subscription subscription = obj as Subscription;
+            return subscription != null &&
+                   _id == subscription._id &&
+                   _key == subscription._key &&
+                   _expiration == subscription._expiration &&
+                   _users == subscription._users &&
+                   _sharerInfoTemplate == subscription._sharerInfoTemplate &&
+                   _version == subscription._version &&
+                   _twoFAEnabled == subscription._twoFAEnabled &&
+                   _twoFAConnectLifespan == subscription._twoFAConnectLifespan &&
+                   _isFreshdeskSet == subscription._isFreshdeskSet &&
+                   _forceDetachment == subscription._forceDetachment;
         }
 
         public override int GetHashCode()
