@@ -94,9 +94,9 @@ namespace SupremoCS.Common
             EncodingVideoQuality = VideoQuality.VeryHigh;
             Update();
         }
-        public static void GetFrameRates(VideoQuality live_in, out int live_ds_60, out int live_ds_15, out int live_max_enc_fps, out int capture_fps)
+        public static void GetFrameRates(VideoQuality quality, out int live_ds_60, out int live_ds_15, out int live_max_enc_fps, out int capture_fps)
         {
-            switch (live_in)
+            switch (quality)
             {
                 case VideoQuality.High:
                     {
@@ -128,9 +128,9 @@ namespace SupremoCS.Common
                     }
                 default:
                     {
-                        live_ds_15 = 30;
-                        live_max_enc_fps = 5;
-                        capture_fps = 30;
+                        live_ds_15 = DEFAULT_LIVE_DS_15;
+                        live_max_enc_fps = DEFAULT_LIVE_MAX_ENCODING_FPS;
+                        capture_fps = DEFAULT_CAPTURE_FPS;
                         break;
                     }
             }
