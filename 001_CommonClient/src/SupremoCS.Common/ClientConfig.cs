@@ -369,7 +369,7 @@ namespace SupremoCS.Common
         /// </summary>
         public static bool IsMachineRegistered
         {
-            get => bool.TryParse(Get(bl.녳놆(), bl.녳놸(), bl.놥()), out bool result) ? result : false;
+            get => bool.TryParse(Get(bl.녳놆(), bl.녳놸(), bl.놥()), out bool result) && result;
             set
             {
                 data[bl.녳놆()][bl.녳놸()] = value.ToString();

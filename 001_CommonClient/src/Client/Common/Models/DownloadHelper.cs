@@ -74,7 +74,7 @@ namespace Common.Models
                 {
                     return 0;
                 }
-                return (((double)Interlocked.Read(ref _overallProgressRead)) / ((double)Interlocked.Read(ref _overallTotalSize))) * 100;
+                return (((double)Interlocked.Read(ref _overallProgressRead)) / Interlocked.Read(ref _overallTotalSize)) * 100;
             }
         }
 
@@ -113,7 +113,7 @@ namespace Common.Models
 
                 if (_overallTotalSize > long.MaxValue - fileStream.Length)
                 {
-                    throw new ApplicationException(Language.DownloadHelperFileNameError + fileName + Language.DownloadHelperTotalFileSizeTooBig + _clientSideCoreInjection.GetSizeString(2147483647) + Language.DownloadHelperExceededLimit);
+                    throw new ApplicationException(Language.DownloadHelperFileNameError + fileName + Language.DownloadHelperTotalFileSizeTooBig + _clientSideCoreInjection.GetSizeString(int.MaxValue) + Language.DownloadHelperExceededLimit);
                 }
 
                 Interlocked.Add(ref _overallTotalSize, fileStream.Length);
@@ -186,7 +186,7 @@ namespace Common.Models
                     }
 
                     Interlocked.Add(ref _overallProgressRead, count);
-                    FileProgress?.Invoke((int)System.Math.Floor(PercentageProgress));
+                    FileProgress?.Invoke((int)Math.Floor(PercentageProgress));
                 }
 
                 if (fileStream.Length == 0)
