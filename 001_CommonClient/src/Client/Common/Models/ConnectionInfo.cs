@@ -229,9 +229,9 @@ namespace Common.Models
             try
             {
                 var host = connectionString.Host;
-                var p = connectionString.AbsolutePath;
-                logger.Debug(Language.ConnectionInfoConnectionStringFound + p + Language.ConnectionInfoFrom + host + ".");
-                var splitPath = p.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
+                var path = connectionString.AbsolutePath;
+                logger.Debug(Language.ConnectionInfoConnectionStringFound + path + Language.ConnectionInfoFrom + host + ".");
+                var splitPath = path.Split(new[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                 if (splitPath.Length < 2 || splitPath.Length > 3)
                 {
                     logger.Debug(Language.ConnectionInfoInvalidLengthPath + splitPath.Length);
@@ -288,12 +288,11 @@ namespace Common.Models
                         break;
                     }
                     case ConnectionRole.Viewer:
-                        var host1 = host;
-                        logger.Debug(Language.ConnectionInfoSharerViewerHost + host1);
+                        logger.Debug(Language.ConnectionInfoSharerViewerHost + host);
 
-                        if (!Constants.Hostname.Equals(host1, StringComparison.InvariantCultureIgnoreCase))
+                        if (!Constants.Hostname.Equals(host, StringComparison.InvariantCultureIgnoreCase))
                         {
-                            if (Constants.SecondaryRelayAddresses.Contains(Constants.Hostname) && Constants.SecondaryRelayAddresses.Contains(host1))
+                            if (Constants.SecondaryRelayAddresses.Contains(Constants.Hostname) && Constants.SecondaryRelayAddresses.Contains(host))
                             {
                                 // do nothing as its valid.
                             }

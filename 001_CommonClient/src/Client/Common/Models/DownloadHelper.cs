@@ -27,11 +27,11 @@ namespace Common.Models
             _displayMessage = displayMessage ?? Console.WriteLine;
         }
 
-        public DownloadHelper(Action<Packet> sendPacketFunc, MessageProgressTransit mpt, ClientSideCore csch, List<string> fileList, Action<string> displayMessage = null)
+        public DownloadHelper(Action<Packet> sendPacketFunc, MessageProgressTransit messageTransitInfo, ClientSideCore clientSideCoreInjection, List<string> fileList, Action<string> displayMessage = null)
         {
             _sendPacketFunc = sendPacketFunc;
-            _messageTransitInfo = mpt;
-            _clientSideCoreInjection = csch;
+            _messageTransitInfo = messageTransitInfo;
+            _clientSideCoreInjection = clientSideCoreInjection;
             FileList = fileList;
             _displayMessage = displayMessage ?? Console.WriteLine;
         }
@@ -107,9 +107,9 @@ namespace Common.Models
                     throw new ApplicationException(Language.DownloadHelperFileNameError + fileName + Language.DownloadHelperFileSizeTooBig + _clientSideCoreInjection.GetSizeString(fileStream.Length - long.MaxValue) + Language.DownloadHelperExceededLimit);
                 }
 
-                var fields = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperSendingFile + fileName.Replace(@"/", "\\"));
+                var statusChange = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperSendingFile + fileName.Replace(@"/", "\\"));
 
-                _messageTransitInfo?.RaiseStatusChanged(fields);
+                _messageTransitInfo?.RaiseStatusChanged(statusChange);
 
                 if (_overallTotalSize > long.MaxValue - fileStream.Length)
                 {
@@ -145,9 +145,9 @@ namespace Common.Models
 
                         _sendPacketFunc(requestCanceledPacket);
 
-                        fields = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperFileHasBeenCanceled + file.Name.Replace(@"/", "\\"));
+                        statusChange = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperFileHasBeenCanceled + file.Name.Replace(@"/", "\\"));
 
-                        _messageTransitInfo?.RaiseStatusChanged(fields);
+                        _messageTransitInfo?.RaiseStatusChanged(statusChange);
 
                         return;
                     }
@@ -194,9 +194,9 @@ namespace Common.Models
                     FileProgress?.Invoke(100);
                 }
 
-                fields = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperSend + file.Name.Replace(@"/", "\\"));
+                statusChange = new StatusChangedEventArgs(ProcessDescription.ProcessGeneral, Language.DownloadHelperSend + file.Name.Replace(@"/", "\\"));
 
-                _messageTransitInfo?.RaiseStatusChanged(fields);
+                _messageTransitInfo?.RaiseStatusChanged(statusChange);
 
                 AchievementManager.ShowProgress(Api.Models.Achievements.UploadFile);
             }

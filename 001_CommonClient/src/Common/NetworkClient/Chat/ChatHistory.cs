@@ -16,13 +16,13 @@ namespace SupremoCS.Common
         }
         public bool Add(ChatMessage chatMsg, bool bold)
         {
-            var chatBox = new ChatEntry
+            var entry = new ChatEntry
             {
                 ChatMessage = chatMsg,
                 IsBold = bold,
             };
 
-            return Entries.TryAdd(chatMsg.Id, chatBox);
+            return Entries.TryAdd(chatMsg.Id, entry);
         }
         /// <summary>
         /// Try to Add the text value to a dictionarie, where the the key: is EnglishLanguageName, Value is a translated Text
