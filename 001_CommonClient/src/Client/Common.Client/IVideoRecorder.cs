@@ -16,7 +16,7 @@ public interface IVideoRecorder<TImage> : IDisposable {
     bool ChangeState(VideoRecordingState state);
     void WriteImage(IRecordedImage<TImage> image);
     void ReleaseImage(IRecordedImage<TImage> image);
-    void Initialize(int width, int height, System.DateTime startTime);
+    void Initialize(int width, int height, DateTime startTime);
 }
 
 public interface IRecordedImage<TImage> {
@@ -24,7 +24,7 @@ public interface IRecordedImage<TImage> {
     byte[] RGBArray { get; set; }
     int Width { get; set; }
     int Height { get; set; }
-    System.DateTime Timestamp { get; set; }
+    DateTime Timestamp { get; set; }
     IntPtr Cursor { get; set; }
     float MousePercentageX { get; set; }
     float MousePercentageY { get; set; }
