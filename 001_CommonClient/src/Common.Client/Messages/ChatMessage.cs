@@ -37,15 +37,15 @@ namespace Common.Client.Messages
 
         public override byte[] ToArray()
         {
-            var messageBytes = Encoding.UTF8.GetBytes(Username);
-            var actualMessageLength = messageBytes.Length > MaxNameLength ? MaxNameLength : messageBytes.Length;
+            var usernameBytes = Encoding.UTF8.GetBytes(Username);
+            var usernameLength = usernameBytes.Length > MaxNameLength ? MaxNameLength : usernameBytes.Length;
 
-            var dataBytes = Encoding.UTF8.GetBytes(Text);
-            var actualDataLength = dataBytes.Length > MaxMessageLength ? MaxMessageLength : dataBytes.Length;
+            var textBytes = Encoding.UTF8.GetBytes(Text);
+            var textLength = textBytes.Length > MaxMessageLength ? MaxMessageLength : textBytes.Length;
 
             var sentTimeArray = BitConverter.GetBytes(SentTime.Ticks);
-            // Msg lenght = 2 (Type) + 4 (msg lenght) + 2 + 2 + lenght(messageBytes) + lenght(dataBytes) + 16 (id) + 8 (sentTime)
-            var msgLength = 10 + actualMessageLength + actualDataLength + 16 + 8;
+            // Msg lenght = 2 (Type) + 4 (msg lenght) + 2 + 2 + lenght(usernameBytes) + lenght(textBytes) + 16 (id) + 8 (sentTime)
+            var msgLength = 10 + usernameLength + textLength + 16 + 8;
 
             var resultLength = msgLength;
             var data = new byte[resultLength];
@@ -56,17 +56,17 @@ namespace Common.Client.Messages
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);
 
             /* Username Length */
-            data[6] = (byte)(actualMessageLength / 256);
-            data[7] = (byte)(actualMessageLength % 256);
+            data[6] = (byte)(usernameLength / 256);
+            data[7] = (byte)(usernameLength % 256);
 
             /* Text Length */
-            data[8] = (byte)(actualDataLength / 256);
-            data[9] = (byte)(actualDataLength % 256);
+            data[8] = (byte)(textLength / 256);
+            data[9] = (byte)(textLength % 256);
 
-            Buffer.BlockCopy(messageBytes, 0, data, 10, actualMessageLength);
-            Buffer.BlockCopy(dataBytes, 0, data, 10 + actualMessageLength, actualDataLength);
-            Buffer.BlockCopy(Id.ToByteArray(), 0, data, 10 + actualMessageLength + actualDataLength, 16);
-            Buffer.BlockCopy(sentTimeArray, 0, data, 10 + actualMessageLength + actualDataLength + 16, 8);
+            Buffer.BlockCopy(usernameBytes, 0, data, 10, usernameLength);
+            Buffer.BlockCopy(textBytes, 0, data, 10 + usernameLength, textLength);
+            Buffer.BlockCopy(Id.ToByteArray(), 0, data, 10 + usernameLength + textLength, 16);
+            Buffer.BlockCopy(sentTimeArray, 0, data, 10 + usernameLength + textLength + 16, 8);
 
             return data;
         }

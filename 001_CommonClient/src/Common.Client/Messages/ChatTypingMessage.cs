@@ -16,8 +16,8 @@ namespace Common.Client.Messages
 
         public override byte[] ToArray()
         {
-            var ascciiUserName = Encoding.UTF8.GetBytes(Username);
-            var msgLength = 8 + ascciiUserName.Length;
+            var usernameBytes = Encoding.UTF8.GetBytes(Username);
+            var msgLength = 8 + usernameBytes.Length;
             var data = new byte[msgLength];
 
             data[1] = 0x51;
@@ -26,10 +26,10 @@ namespace Common.Client.Messages
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);
 
             /* Username Length */
-            data[6] = (byte)(ascciiUserName.Length / 256);
-            data[7] = (byte)(ascciiUserName.Length % 256);
+            data[6] = (byte)(usernameBytes.Length / 256);
+            data[7] = (byte)(usernameBytes.Length % 256);
 
-            Buffer.BlockCopy(ascciiUserName, 0, data, 8, ascciiUserName.Length);
+            Buffer.BlockCopy(usernameBytes, 0, data, 8, usernameBytes.Length);
 
             return data;
         }

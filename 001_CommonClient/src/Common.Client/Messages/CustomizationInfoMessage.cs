@@ -19,8 +19,8 @@ namespace Common.Client.Messages
 
         public override byte[] ToArray()
         {
-            var asciiSerializedInfo = Encoding.UTF8.GetBytes(SerializedInfo);
-            var serializedInfoLength = asciiSerializedInfo.Length;
+            var serializedInfoBytes = Encoding.UTF8.GetBytes(SerializedInfo);
+            var serializedInfoLength = serializedInfoBytes.Length;
             var msgLength = 1 + 1 + 4 + 2 + serializedInfoLength;
             var data = new byte[msgLength];
 
@@ -33,7 +33,7 @@ namespace Common.Client.Messages
             data[6] = (byte)(serializedInfoLength / 256);
             data[7] = (byte)(serializedInfoLength % 256);
 
-            Buffer.BlockCopy(asciiSerializedInfo, 0, data, 8, serializedInfoLength);
+            Buffer.BlockCopy(serializedInfoBytes, 0, data, 8, serializedInfoLength);
 
             return data;
         }

@@ -34,7 +34,7 @@ namespace Common.Client.Messages
         public override MessageType Type { get { return MessageType.ScreenFrame; } }
         public override byte[] Serialize()
         {
-            byte[] sentTime_b = BitConverter.GetBytes(SentTime.Ticks);
+            byte[] sentTimeBytes = BitConverter.GetBytes(SentTime.Ticks);
 
             /// messageHeaderLength = 32;
             int messageLength = 32 + FrameLength;
@@ -44,7 +44,7 @@ namespace Common.Client.Messages
             Buffer.BlockCopy(BitConverter.GetBytes(FrameId), 0, buffer, 6, 8);
             buffer[14] = IsKeyFrame ? (byte)1 : (byte)0;
             Buffer.BlockCopy(BitConverter.GetBytes(KeyFrameId), 0, buffer, 15, 8);
-            Buffer.BlockCopy(sentTime_b, 0, buffer, 23, 8);
+            Buffer.BlockCopy(sentTimeBytes, 0, buffer, 23, 8);
             buffer[31] = IsSameAsPrevious ? (byte)1 : (byte)0;
             Buffer.BlockCopy(Data, 0, buffer, 32, FrameLength);
             return buffer;

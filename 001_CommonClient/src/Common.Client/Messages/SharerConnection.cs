@@ -124,21 +124,21 @@ namespace Common.Client.Messages
             int machineFingerprintLength = (data[14] * 256) + data[15];
             string machineFingerprint = Encoding.UTF8.GetString(data, 20 + displayNameLength + roomIdLength + machineUsernameLength, machineFingerprintLength);
             int sessionId = BitConverter.ToInt32(data, 16);
-            int messagePos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength;
-            int userId = BitConverter.ToInt32(data, messagePos);
-			int detectedEnLanguageLengthPos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength + 4 + 2;
-			int detectedEnLanguageLength = data.Length >= detectedEnLanguageLengthPos ? (data[detectedEnLanguageLengthPos - 2] * 256) + data[detectedEnLanguageLengthPos - 1] : 0;
+            int userIdPos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength;
+            int userId = BitConverter.ToInt32(data, userIdPos);
+			int detectedEnLanguagePos = 20 + displayNameLength + roomIdLength + machineUsernameLength + machineFingerprintLength + 4 + 2;
+			int detectedEnLanguageLength = data.Length >= detectedEnLanguagePos ? (data[detectedEnLanguagePos - 2] * 256) + data[detectedEnLanguagePos - 1] : 0;
 			var detectedEnLanguage = lang.bl.뇋놃();
-			if (data.Length > detectedEnLanguageLengthPos)
+			if (data.Length > detectedEnLanguagePos)
 			{
-				detectedEnLanguage = Encoding.UTF8.GetString(data, detectedEnLanguageLengthPos, detectedEnLanguageLength);
+				detectedEnLanguage = Encoding.UTF8.GetString(data, detectedEnLanguagePos, detectedEnLanguageLength);
 			}
 			var customizationId = System.Guid.Empty;
 			try
 			{
-				var enLangPos = detectedEnLanguageLengthPos + detectedEnLanguageLength;
+				var customizationIdPos = detectedEnLanguagePos + detectedEnLanguageLength;
                 var customizationIdBytes = new byte[16];
-				Buffer.BlockCopy(data, enLangPos, customizationIdBytes, 0, 16);
+				Buffer.BlockCopy(data, customizationIdPos, customizationIdBytes, 0, 16);
                 customizationId = new System.Guid(customizationIdBytes);
 			} catch
 			{
