@@ -47,8 +47,7 @@ namespace Common.Client.Messages
             // Msg lenght = 2 (Type) + 4 (msg lenght) + 2 + 2 + lenght(usernameBytes) + lenght(textBytes) + 16 (id) + 8 (sentTime)
             var msgLength = 10 + usernameLength + textLength + 16 + 8;
 
-            var resultLength = msgLength;
-            var data = new byte[resultLength];
+            var data = new byte[msgLength];
 
             data[1] = 0x08;
 

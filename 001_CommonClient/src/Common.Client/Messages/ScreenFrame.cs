@@ -69,9 +69,7 @@ namespace Common.Client.Messages
             var isSameAsPrevious = data[31] == 1;
             Buffer.BlockCopy(data, 32, payloadData, 0, payloadLength);
             var sentTime = new DateTime(sentTicks);
-            ScreenFrame message = new ScreenFrame(payloadLength, frameId, isKeyFrame, keyFrameId, sentTime, payloadData, isSameAsPrevious);
-
-            return message;
+            return new ScreenFrame(payloadLength, frameId, isKeyFrame, keyFrameId, sentTime, payloadData, isSameAsPrevious);
         }
     }
 }
