@@ -15,14 +15,14 @@ namespace Common.Client.Messages
             UserIsNotAnAdmin
         }
 
-        public System.Guid SenderId { get; set; } = System.Guid.Empty;
+        public Guid SenderId { get; set; } = Guid.Empty;
         public bool IsRequest { get; set; }
         public Statuses Status { get; set; } = Statuses.Pending;
         public string AdminUsername { get; set; }
         public string AdminPassword { get; set; }
 
         public RerunAsAdmin() { }
-        public RerunAsAdmin(string adminUsername, string adminPassword, System.Guid senderId, bool isRequest, Statuses status)
+        public RerunAsAdmin(string adminUsername, string adminPassword, Guid senderId, bool isRequest, Statuses status)
         {
             AdminUsername = adminUsername;
             AdminPassword = adminPassword;
@@ -70,7 +70,7 @@ namespace Common.Client.Messages
         }
         public static Message DeserializeMessage(byte[] data)
         {
-            var isRequest = data[6] == 1 ? true : false;
+            var isRequest = data[6] == 1;
             var status = (Statuses)data[7];
             var usernameLength = (data[8] * 256) + data[9];
             var adminUsername = Encoding.UTF8.GetString(data, 28, usernameLength);

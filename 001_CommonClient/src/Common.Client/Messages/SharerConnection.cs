@@ -23,13 +23,13 @@ namespace Common.Client.Messages
 			get { return englishLanguageNameUsed; }
 			private set { englishLanguageNameUsed = value; }
 		}
-		public System.Guid CustomizationId { get; private set; } = System.Guid.Empty;
+		public Guid CustomizationId { get; private set; } = Guid.Empty;
 
 		private string englishLanguageNameUsed = lang.bl.뇋놃();
 
 		public SharerConnection(string roomId, string displayName, int userId,
             bool isUnattended, string machineUsername, string machineFingerprint, 
-            int sessionId, string detectedEnglishName, System.Guid customizationId = new System.Guid())
+            int sessionId, string detectedEnglishName, Guid customizationId = new Guid())
         {
             RoomId = roomId;
             DisplayName = displayName;
@@ -81,7 +81,7 @@ namespace Common.Client.Messages
             buffer[1] = (byte)MessageType.SharerConnection;
             Buffer.BlockCopy(BitConverter.GetBytes(messageLength), 0, buffer, 2, 4);
             buffer[6] = 2;
-            buffer[7] = (byte)(IsUnattended == true ? 1 : 0);
+            buffer[7] = (byte)(IsUnattended ? 1 : 0);
             buffer[8] = (byte)(displayName.Length / 256);
             buffer[9] = (byte)(displayName.Length % 256);
             buffer[10] = (byte)(roomId.Length / 256);
@@ -114,7 +114,7 @@ namespace Common.Client.Messages
         }
         public static Message DeserializeMessage(byte[] data)
         {
-            bool unattended = data[7] == 1 ? true : false;
+            bool unattended = data[7] == 1;
             int displayNameLength = (data[8] * 256) + data[9];
             string displayName = Encoding.UTF8.GetString(data, 20, displayNameLength);
             int roomIdLength = (data[10] * 256) + data[11];
@@ -133,13 +133,13 @@ namespace Common.Client.Messages
 			{
 				detectedEnLanguage = Encoding.UTF8.GetString(data, detectedEnLanguagePos, detectedEnLanguageLength);
 			}
-			var customizationId = System.Guid.Empty;
+			var customizationId = Guid.Empty;
 			try
 			{
 				var customizationIdPos = detectedEnLanguagePos + detectedEnLanguageLength;
                 var customizationIdBytes = new byte[16];
 				Buffer.BlockCopy(data, customizationIdPos, customizationIdBytes, 0, 16);
-                customizationId = new System.Guid(customizationIdBytes);
+                customizationId = new Guid(customizationIdBytes);
 			} catch
 			{
 			}
