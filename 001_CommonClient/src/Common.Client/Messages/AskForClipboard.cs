@@ -29,7 +29,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 16 + 16 + 16;
             var data = new byte[msgLength];
 
-            data[1] = 0x29;
+            data[1] = (byte)MessageType.AskForClipboard;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

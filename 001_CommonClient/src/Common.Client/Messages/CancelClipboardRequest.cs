@@ -19,7 +19,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 16;
             var data = new byte[msgLength];
 
-            data[1] = 0x2A;
+            data[1] = (byte)MessageType.CancelClipboardRequest;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -92,7 +92,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 1;
             var data = new byte[msgLength];
 
-            data[1] = 0x0a;
+            data[1] = (byte)MessageType.CannotConnect;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -49,7 +49,7 @@ namespace Common.Client.Messages
 
             var data = new byte[msgLength];
 
-            data[1] = 0x08;
+            data[1] = (byte)MessageType.Chat;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -18,7 +18,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 1;
             var data = new byte[msgLength];
 
-            data[1] = 0x24;
+            data[1] = (byte)MessageType.ChatTranslationStatusChanged;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -20,7 +20,7 @@ namespace Common.Client.Messages
             var msgLength = 8 + usernameBytes.Length;
             var data = new byte[msgLength];
 
-            data[1] = 0x51;
+            data[1] = (byte)MessageType.ChatTyping;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -43,7 +43,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 16 + 16 + 4 + 1 + 8 + 4 + 4 + 4 + SequenceLength;
             var data = new byte[msgLength];
 
-            data[1] = 0x27;
+            data[1] = (byte)MessageType.ClipboardFragment;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

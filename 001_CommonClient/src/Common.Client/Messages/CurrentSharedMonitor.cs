@@ -21,7 +21,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 4 + 4;
             var data = new byte[msgLength];
 
-            data[1] = 0x2b;
+            data[1] = (byte)MessageType.CurrentSharedMonitor;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

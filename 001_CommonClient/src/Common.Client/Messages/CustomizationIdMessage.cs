@@ -22,7 +22,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 16 + 1;
             var data = new byte[msgLength];
 
-            data[1] = 0x25;
+            data[1] = (byte)MessageType.CustomizationId;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -24,7 +24,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4 + 2 + serializedInfoLength;
             var data = new byte[msgLength];
 
-            data[1] = 0x26;
+            data[1] = (byte)MessageType.CustomizationInfo;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);

@@ -17,7 +17,7 @@ namespace Common.Client.Messages
             var msgLength = 1 + 1 + 4;
             var data = new byte[msgLength];
 
-            data[1] = 0x21;
+            data[1] = (byte)MessageType.ForceNextKeyFrameMessage;
 
             /* Message length */
             Buffer.BlockCopy(BitConverter.GetBytes(msgLength), 0, data, 2, 4);
