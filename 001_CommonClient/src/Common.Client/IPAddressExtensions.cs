@@ -8,39 +8,39 @@ namespace Common.Client
 		public static IPAddress GetBroadcastAddress(this IPAddress address, IPAddress subnetMask)
 		{
 			byte[] addressBytes = address.GetAddressBytes();
-			byte[] addressBytes2 = subnetMask.GetAddressBytes();
-			if (addressBytes.Length != addressBytes2.Length)
+			byte[] maskBytes = subnetMask.GetAddressBytes();
+			if (addressBytes.Length != maskBytes.Length)
 			{
 				throw new ArgumentException(a.bl.놙놟());
 			}
-			byte[] array = new byte[addressBytes.Length];
-			for (int i = 0; i < array.Length; i++)
+			byte[] broadcastBytes = new byte[addressBytes.Length];
+			for (int i = 0; i < broadcastBytes.Length; i++)
 			{
-				array[i] = (byte)((uint)addressBytes[i] | (uint)(addressBytes2[i] ^ 0xFF));
+				broadcastBytes[i] = (byte)(addressBytes[i] | (maskBytes[i] ^ 0xFF));
 			}
-			return new IPAddress(array);
+			return new IPAddress(broadcastBytes);
 		}
 
 		public static IPAddress GetNetworkAddress(this IPAddress address, IPAddress subnetMask)
 		{
 			byte[] addressBytes = address.GetAddressBytes();
-			byte[] addressBytes2 = subnetMask.GetAddressBytes();
-			if (addressBytes.Length != addressBytes2.Length)
+			byte[] maskBytes = subnetMask.GetAddressBytes();
+			if (addressBytes.Length != maskBytes.Length)
 			{
 				throw new ArgumentException(a.bl.놙놟());
 			}
-			byte[] array = new byte[addressBytes.Length];
-			for (int i = 0; i < array.Length; i++)
+			byte[] networkBytes = new byte[addressBytes.Length];
+			for (int i = 0; i < networkBytes.Length; i++)
 			{
-				array[i] = (byte)(addressBytes[i] & addressBytes2[i]);
+				networkBytes[i] = (byte)(addressBytes[i] & maskBytes[i]);
 			}
-			return new IPAddress(array);
+			return new IPAddress(networkBytes);
 		}
 
-		public static bool IsInSameSubnet(this IPAddress address2, IPAddress address, IPAddress subnetMask)
+		public static bool IsInSameSubnet(this IPAddress address, IPAddress otherAddress, IPAddress subnetMask)
 		{
-			IPAddress network1 = address.GetNetworkAddress(subnetMask);
-			IPAddress network2 = address2.GetNetworkAddress(subnetMask);
+			IPAddress network1 = otherAddress.GetNetworkAddress(subnetMask);
+			IPAddress network2 = address.GetNetworkAddress(subnetMask);
 			return network1.Equals(network2);
 		}
 	}

@@ -17,12 +17,11 @@ namespace Common.Client
 		public static List<string> GetMacAddresses()
 		{
 			List<string> addresses = new List<string>();
-			IEnumerable<NetworkInterface> allNetworkInterfaces = NetworkInterface.GetAllNetworkInterfaces();
-			IEnumerable<NetworkInterface> ethernetInterfaces = allNetworkInterfaces.Where((NetworkInterface networkInterface) => networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
-			foreach (NetworkInterface item in ethernetInterfaces)
+			IEnumerable<NetworkInterface> ethernetInterfaces = NetworkInterface.GetAllNetworkInterfaces().Where(networkInterface => networkInterface.NetworkInterfaceType == NetworkInterfaceType.Ethernet);
+			foreach (NetworkInterface ethernetInterface in ethernetInterfaces)
 			{
 				string address = a.bl.놥();
-				byte[] addressBytes = item.GetPhysicalAddress().GetAddressBytes();
+				byte[] addressBytes = ethernetInterface.GetPhysicalAddress().GetAddressBytes();
 				for (int i = 0; i < addressBytes.Length; i++)
 				{
 					address += string.Format(a.bl.놙놀(), addressBytes[i].ToString(a.bl.놙뇢()));
@@ -47,8 +46,8 @@ namespace Common.Client
 			{
 				byte[] macBytes = HexToBytes(macAddress);
 				IEnumerable<byte> header = Enumerable.Repeat<byte>(byte.MaxValue, 6);
-				IEnumerable<byte> body = Enumerable.SelectMany(Enumerable.Repeat(macBytes, 16), (byte[] bytes) => bytes);
-				byte[] packet = Enumerable.ToArray(Enumerable.Concat(header, body));
+				IEnumerable<byte> body = Enumerable.Repeat(macBytes, 16).SelectMany(bytes => bytes);
+				byte[] packet = header.Concat(body).ToArray();
 				using (UdpClient client = new UdpClient(family) { EnableBroadcast = true })
 				{
 					IPEndPoint endPoint = new IPEndPoint(IPAddress.Parse(broadcastAddress), 9);
@@ -59,7 +58,7 @@ namespace Common.Client
 					}
 				}
 			}
-			catch (System.Exception exception)
+			catch (Exception exception)
 			{
 				log.Error(a.bl.놙놔(), exception);
 			}
@@ -71,7 +70,7 @@ namespace Common.Client
 			byte[] bytes = new byte[length / 2];
 			for (int i = 0; i < length; i += 2)
 			{
-				bytes[i / 2] = System.Convert.ToByte(hex.Substring(i, 2), 16);
+				bytes[i / 2] = Convert.ToByte(hex.Substring(i, 2), 16);
 			}
 			return bytes;
 		}
