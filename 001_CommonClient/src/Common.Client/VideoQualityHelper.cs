@@ -70,30 +70,30 @@ namespace Common.Client
 
 		public static int GetRandomValue(VideoQuality quality)
 		{
-			System.Random rastgele = new System.Random();
-			int num;
+			System.Random random = new System.Random();
+			int value;
 			switch (quality)
 			{
 				case VideoQuality.VeryLow:
-					num = rastgele.Next(1, 2);
+					value = random.Next(1, 2);
 					break;
 				case VideoQuality.Low:
-					num = rastgele.Next(1, 10);
+					value = random.Next(1, 10);
 					break;
 				case VideoQuality.Medium:
-					num = rastgele.Next(1, 30);
+					value = random.Next(1, 30);
 					break;
 				case VideoQuality.High:
-					num = rastgele.Next(1, 45);
+					value = random.Next(1, 45);
 					break;
 				case VideoQuality.VeryHigh:
-					num = rastgele.Next(1, 70);
+					value = random.Next(1, 70);
 					break;
 				default:
-					num = 0;
+					value = 0;
 					break;
 			}
-			return num;
+			return value;
 		}
 	}
 }

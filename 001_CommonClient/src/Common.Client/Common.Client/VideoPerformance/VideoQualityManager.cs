@@ -15,7 +15,7 @@ namespace Common.Client.VideoPerformance
         private static readonly ILog Log = LogManager.GetLogger(MethodBase.GetCurrentMethod().DeclaringType);
         private const int QUALITY_VERY_HIGH_THRESHOLD = 50;
         private const int QUALITY_MULTI_LEVEL_THRESHOLD = 5;
-        private const int T = 0x05; // In Seconds
+        private const int QUALITY_RECHECK_PERIOD = 0x05; // In Seconds
         private const int DEGRADING_WATCH_PERIOD = 900; // In Seconds
         public bool IvcEnabled = false;
         //
@@ -116,7 +116,7 @@ namespace Common.Client.VideoPerformance
             }
 
             bool isLongTimePassed = DateTime.UtcNow - _lastEvictTime > TimeSpan.FromSeconds(QUALITY_MULTI_LEVEL_THRESHOLD),
-                isQualityReCheckingTime = DateTime.UtcNow - _lastEvictTime > TimeSpan.FromSeconds(T);
+                isQualityReCheckingTime = DateTime.UtcNow - _lastEvictTime > TimeSpan.FromSeconds(QUALITY_RECHECK_PERIOD);
 
             List<double> localRttList = new List<double>(_lastRoundTripTimes);
             var avg = localRttList.Count == 0 ? 0 : localRttList.Average();
@@ -211,9 +211,9 @@ namespace Common.Client.VideoPerformance
         private void RemoveExpiredDegradingWatchKeys()
         {
             DateTime threshold = DateTime.UtcNow;
-            IEnumerable<DateTime> recentWatchKeys = _qualityDegradingWatch.Keys.Where(t => t.AddSeconds(DEGRADING_WATCH_PERIOD) < threshold);
+            IEnumerable<DateTime> expiredWatchKeys = _qualityDegradingWatch.Keys.Where(t => t.AddSeconds(DEGRADING_WATCH_PERIOD) < threshold);
 
-            recentWatchKeys.ToList().ForEach(x =>
+            expiredWatchKeys.ToList().ForEach(x =>
             {
                 VideoQuality dQuality;
                 _qualityDegradingWatch.TryRemove(x, out dQuality);
