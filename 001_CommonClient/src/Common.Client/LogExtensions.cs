@@ -8,7 +8,7 @@ namespace Common.Client
 	{
 		public static void Write(this ILog log, object message, Exception exception, Level level = null)
 		{
-			if (null == level)
+			if (level == null)
 			{
 				level = Level.Debug;
 			}

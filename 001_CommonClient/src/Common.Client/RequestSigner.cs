@@ -5,10 +5,6 @@ namespace Common.Client
 {
 	public static class RequestSigner
 	{
-		static RequestSigner()
-		{
-		}
-
 		internal static bool TryCreateSignature(string method, string path, out string signature, out string timestamp, string content = null)
 		{
 			signature = string.Empty;
@@ -20,8 +16,7 @@ namespace Common.Client
 				return false;
 			}
 			System.Text.StringBuilder builder = new System.Text.StringBuilder();
-			string request = method + a.bl.뇥() + path;
-			builder.Append(request);
+			builder.Append(method + a.bl.뇥() + path);
 			if (!string.IsNullOrEmpty(content))
 			{
 				builder.Append(content);

@@ -3,7 +3,7 @@ namespace Common.Client
 	internal sealed class StringHash {
 		internal static uint ComputeFnv1a(string text)
 		{
-			uint hash = default(uint);
+			uint hash = 0;
 			if (text != null)
 			{
 				hash = 2166136261u;
