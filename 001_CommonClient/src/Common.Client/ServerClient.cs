@@ -119,11 +119,10 @@ namespace Common.Client
 				Log.Error(Blackbox.toCamel());
 			}
 
-			var request = new HttpRequestMessage { Method = method, RequestUri = new Uri(url) };
-			request.Headers.Add(HttpRequestHeader.Accept.ToString(), Blackbox.applicationJson());
-			request.Headers.Add(Blackbox.setValue(), AppSettings.UserAgent);
+			var message = new HttpRequestMessage { Method = method, RequestUri = new Uri(url) };
+			message.Headers.Add(HttpRequestHeader.Accept.ToString(), Blackbox.applicationJson());
+			message.Headers.Add(Blackbox.setValue(), AppSettings.UserAgent);
 
-			HttpRequestMessage message = request;
 			if (!string.IsNullOrEmpty(signature))
 			{
 				message.Headers.Add(SignatureGuidHeader, ClientConfig.SignatureGuid.ToString());
@@ -362,8 +361,7 @@ namespace Common.Client
 					url = url + Blackbox.optAddLine() + query.ToString();
 				}
 
-				Task<HttpResponseMessage> request = Http.SendAsync(CreateRequest(HttpMethod.Get, url));
-				HttpResponseMessage response = await request;
+				HttpResponseMessage response = await Http.SendAsync(CreateRequest(HttpMethod.Get, url));
 				response.EnsureSuccessStatusCode();
 
 				string json = await response.Content.ReadAsStringAsync();
@@ -416,13 +414,11 @@ namespace Common.Client
 
 				url = url + Blackbox.med();
 
-				Task<HttpResponseMessage> request = Http.SendAsync(CreateRequest(HttpMethod.Post, url, JsonConvert.SerializeObject(Admin.Machine)));
-				HttpResponseMessage response = await request;
+				HttpResponseMessage response = await Http.SendAsync(CreateRequest(HttpMethod.Post, url, JsonConvert.SerializeObject(Admin.Machine)));
 
 				response.EnsureSuccessStatusCode();
 
-				string text = await response.Content.ReadAsStringAsync();
-				id = Guid.Parse(text);
+				id = Guid.Parse(await response.Content.ReadAsStringAsync());
 			}
 			catch (Exception ex)
 			{
@@ -486,8 +482,7 @@ namespace Common.Client
 
 				if (response.Headers.TryGetValues(Blackbox.dateHeader(), out IEnumerable<string> values))
 				{
-					DateTime headerTime = DateTime.Parse(values.First());
-					time = headerTime.ToUniversalTime();
+					time = DateTime.Parse(values.First()).ToUniversalTime();
 					Log.Debug(Blackbox.text() + time.ToString());
 
 					return time;
