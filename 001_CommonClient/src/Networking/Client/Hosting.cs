@@ -58,7 +58,7 @@ namespace Client.Networking
         ConcurrentQueue<MessageFragment> _recentMessages = new();
         IPAddress _publicIpAddress = IPAddress.None;
         IPAddress _localIpAddress = IPAddress.None;
-        IPAddress _subnet = IPAddress.None;
+        IPAddress _subnetMask = IPAddress.None;
         ManualResetEvent _networkStatusAvailableEvent = new (false);
         DateTime _lastRecomposedMessageTime = DateTime.MinValue;
 
@@ -67,7 +67,7 @@ namespace Client.Networking
             _infoLogginAction = infoLogginAction;
             _directConnectionChangeEventAction = directConnectionChangeEventAction;
             _dataReceivedAction = dataReceivedAction;
-            GetLocalIpAddress();
+            StartLoadingNetworkInfo();
             _infoLogginAction.Invoke($"P2P networking started at {DateTimeOffset.Now}");
 
             _messageBuffer = new MessageBuffer(_infoLogginAction, HandleRecomposedMessage, ref _cancellationTokenSource);
@@ -122,7 +122,7 @@ namespace Client.Networking
                 || TryGetPeerByEndpoint(new IPEndPoint(peerInfo.PublicIpAddress, peerInfo.PublicPort), out _);
         }
 
-        private void GetLocalIpAddress()
+        private void StartLoadingNetworkInfo()
         {
             new Thread(LoadNetworkInfo).Start();
         }
@@ -132,7 +132,7 @@ namespace Client.Networking
             if (!IPAddress.None.Equals(_publicIpAddress) && !IPAddress.None.Equals(peerInfo.PublicIpAddress) && !peerInfo.PublicIpAddress.Equals(_publicIpAddress))
                 return new IPEndPoint(peerInfo.PublicIpAddress, peerInfo.PublicPort);
 
-            if (!IPAddress.None.Equals(_localIpAddress) && !IPAddress.None.Equals(peerInfo.LocalIpAddress) && SubnetHelper.IsInSameSubnet(peerInfo.LocalIpAddress, _localIpAddress, _subnet))
+            if (!IPAddress.None.Equals(_localIpAddress) && !IPAddress.None.Equals(peerInfo.LocalIpAddress) && SubnetHelper.IsInSameSubnet(peerInfo.LocalIpAddress, _localIpAddress, _subnetMask))
                 return new IPEndPoint(peerInfo.LocalIpAddress, peerInfo.LocalPort);
 
             return null;
@@ -683,10 +683,10 @@ namespace Client.Networking
             _publicIpAddress = await PublicIpResolver.GetPublicIpAddressAsync();
             _infoLogginAction.Invoke("Public IP address: " + _publicIpAddress?.ToString());
             _localIpAddress = IPAddress.None;
-            _subnet = IPAddress.None;
+            _subnetMask = IPAddress.None;
             foreach (NetworkInterface networkInterface in NetworkInterface.GetAllNetworkInterfaces())
             {
-                if (!_localIpAddress.Equals(IPAddress.None) && !_subnet.Equals(IPAddress.None))
+                if (!_localIpAddress.Equals(IPAddress.None) && !_subnetMask.Equals(IPAddress.None))
                     break;
 
                 if (NetworkInterfaceType.Loopback.Equals(networkInterface.NetworkInterfaceType))
@@ -700,13 +700,13 @@ namespace Client.Networking
                         if (address.Address.AddressFamily == AddressFamily.InterNetwork)
                         {
                             _localIpAddress = address.Address;
-                            _subnet = address.IPv4Mask;
+                            _subnetMask = address.IPv4Mask;
                             break;
                         }
                     }
                 }
             }
-            _infoLogginAction.Invoke("Subnet mask: " + _subnet?.ToString());
+            _infoLogginAction.Invoke("Subnet mask: " + _subnetMask?.ToString());
             _infoLogginAction.Invoke("Local IP address: " + _localIpAddress?.ToString());
             _networkStatusAvailableEvent.Set();
         }
