@@ -280,8 +280,7 @@ namespace Client.Networking
                                 if (endpoint != null)
                                 {
                                     var message = new HolePunchingQueryMessage();
-                                    var data = message.GetBytes();
-                                    var hash = CryptoHelper.ComputeHash(data);
+                                    var hash = CryptoHelper.ComputeHash(message.GetBytes());
                                     _pendingEncryptionRequest.TryAdd(hash, new KeyValuePair<Guid, DateTime>(key: peer.Key, value: DateTime.UtcNow));
                                     _udpClient?.Client?.SendTo(new EncryptedMessage(message).GetBytes(), endpoint);
                                 }
@@ -381,8 +380,7 @@ namespace Client.Networking
                     DateTime referenceTime = DateTime.UtcNow;
                     foreach (KeyValuePair<string, KeyValuePair<Guid, DateTime>> element in _pendingEncryptionRequest)
                     {
-                        var pair = element.Value;
-                        if (pair.Value.Add(_pendingRequestTimeout) < referenceTime)
+                        if (element.Value.Value.Add(_pendingRequestTimeout) < referenceTime)
                         {
                             idsToRemove.Add(element.Key);
                         }
@@ -610,8 +608,7 @@ namespace Client.Networking
                     }
                     byte[] incomingData = new byte[length];
                     Buffer.BlockCopy(buffer, 0, incomingData, 0, length);
-                    IPEndPoint packageSenderEndpoint = (IPEndPoint)endpoint;
-                    _udpPackets.TryAdd(new KeyValuePair<IPEndPoint, byte[]>(packageSenderEndpoint, incomingData));
+                    _udpPackets.TryAdd(new KeyValuePair<IPEndPoint, byte[]>((IPEndPoint)endpoint, incomingData));
                 }
                 _infoLogginAction.Invoke($"Listener stopped.");
             }
@@ -646,13 +643,12 @@ namespace Client.Networking
 
             foreach (KeyValuePair<Guid, Peer> peer in _connectedPeers)
             {
-                DirectConnectionChangeEvent directConnectionArgs = new()
+                _directConnectionChangeEventAction?.Invoke(new DirectConnectionChangeEvent
                 {
                     PeerInfo = peer.Value.Info,
                     ConnectionStatus = DirectConnectionStatus.Aborted,
                     Reason = DirectConnectionStatusChangeReason.ValidRequest,
-                };
-                _directConnectionChangeEventAction?.Invoke(directConnectionArgs);
+                });
             }
 
             IsListening = false;
