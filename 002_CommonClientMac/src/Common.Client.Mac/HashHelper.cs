@@ -71,9 +71,9 @@ namespace Common.Client.Mac
 				{
 					var hashBytes = crypto.ComputeHash(bytes);
 
-					foreach (var bit in hashBytes)
+					foreach (var hashByte in hashBytes)
 					{
-						hash += $"{bit:x2}";
+						hash += $"{hashByte:x2}";
 					}
 				}
 			}

@@ -55,14 +55,14 @@ namespace Common.Client.Mac
 
 
 
-                    CIBlendWithAlphaMask cbwm = new CIBlendWithAlphaMask
+                    CIBlendWithAlphaMask blendFilter = new CIBlendWithAlphaMask
                     {
                         MaskImage = mask,
                         BackgroundImage = backGroundImage,
                         InputImage = colorImage
                     };
 
-                    var ciOutputImage = cbwm.OutputImage;
+                    var ciOutputImage = blendFilter.OutputImage;
 
                     outputImage = new NSImage(new CIContext(new CIContextOptions()).CreateCGImage(ciOutputImage, image.AlignmentRect), size);
                 }

@@ -738,7 +738,7 @@ namespace Common.Client.Mac
 
 	    public MacFrameEncoder(IntPtr sessionHandle, Int32 width, Int32 height, Int32 frameRate, Int32 bitRate)
 	    {
-	        encoder = new MacVideoEncoder(width, height, frameRate, bitRate, (data, length, isKeyFrame, timestamp, flag) =>
+	        encoder = new MacVideoEncoder(width, height, frameRate, bitRate, (data, length, isKeyFrame, timestamp, lastPartition) =>
 	        {
 	            if (sessionHandle != IntPtr.Zero)
 	            {
