@@ -34,7 +34,7 @@ namespace Common.Client.Mac
 			}
 
 			// truncate unique ID to max value for Hash
-			if( value.Length > 256 )
+			if( value.Length > MaxValueLength )
 			{
 				return value.Substring(0, MaxValueLength );
 			}
