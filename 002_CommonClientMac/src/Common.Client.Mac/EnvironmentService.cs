@@ -88,13 +88,14 @@ namespace Common.Client.Mac
 
 			try
 			{
-				var p = new System.Diagnostics.Process();
-				p.StartInfo = new ProcessStartInfo( "ioreg", "-rd1 -c IOPlatformExpertDevice")
+				using( var process = new Process
 				{
-					UseShellExecute = false,
-					RedirectStandardOutput = true
-				};
-				using( Process process = p )
+					StartInfo = new ProcessStartInfo( "ioreg", "-rd1 -c IOPlatformExpertDevice")
+					{
+						UseShellExecute = false,
+						RedirectStandardOutput = true
+					}
+				} )
 				{
 					process.Start();
 
@@ -106,7 +107,7 @@ namespace Common.Client.Mac
 			}
 			catch( Exception exception )
 			{
-				Serilog.Log.Error( CommonClientResources.LProductUuidCouldNotBeRetrieved, exception );
+				Log.Error( CommonClientResources.LProductUuidCouldNotBeRetrieved, exception );
 			}
 
 			return uuid;
